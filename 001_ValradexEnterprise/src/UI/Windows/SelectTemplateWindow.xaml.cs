@@ -1,0 +1,345 @@
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Net;
+using System.Windows;
+using System.Windows.Input;
+using System.Runtime.CompilerServices;
+using System.IO;
+using System.Windows.Controls;
+using Valradex.Enterprise.Framework;
+using Valradex.Enterprise.Framework.Api;
+using Valradex.Enterprise.Framework.Entities;
+using Valradex.Enterprise.Framework.Interfaces;
+using Folder = Valradex.Enterprise.Framework.Entities.Folder;
+using MessageTemplate = Valradex.Enterprise.Framework.Entities.MessageTemplate;
+using Valradex.Enterprise.Framework.Api.Response;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System.Web.Script.Serialization;
+using JsonSerializer = Newtonsoft.Json.JsonSerializer;
+
+namespace Valradex.Enterprise.UI.Windows
+{
+	/// <summary>
+	/// Interaction logic for SelectTemplateWindow.xaml
+	/// </summary>
+	public partial class SelectTemplateWindow : INotifyPropertyChanged
+	{
+		public event EventHandler<Framework.EventArgs<MessageTemplate>> MessageTemplateSelected;
+	    
+	    private readonly Flipper _flipper;
+		private MessageTemplateScopes _scope = MessageTemplateScopes.User;
+		private Folder _folder;
+		public bool Flatten { get; set; }
+		public string Exclude { get; set; }
+
+		public static readonly DependencyProperty IsLoadingProperty =
+			  DependencyProperty.Register("IsLoading", typeof(bool), typeof(SelectTemplateWindow), new PropertyMetadata(false));
+
+		public bool IsLoading
+		{
+			get { return (bool)GetValue(IsLoadingProperty); }
+			set { SetValue(IsLoadingProperty, value); }
+		}
+
+		private MessageTemplateTypes _type = MessageTemplateTypes.SendEmail;
+
+		public SelectTemplateWindow()
+		{
+			InitializeComponent();
+			// Typing in the search box only restarts this 700 ms delay, so a burst of keystrokes
+			// ends in one PerformSearch rather than one per key.
+			_flipper = new Flipper(TimeSpan.FromMilliseconds(700), PerformSearch);
+			_scope = MessageTemplateScopes.User;
+			Flatten = true;
+			Results = new ObservableCollection<object>();
+			DataContext = this;
+		}
+
+		/// <summary>
+		/// Changing scope drops the current folder, so the new listing starts at the root of that
+		/// scope and not inside a folder key from the old one.
+		/// </summary>
+		public MessageTemplateScopes Scope
+		{
+			get { return _scope; }
+			set
+			{
+				_scope = value;
+				_folder = null;
+				PerformSearch();
+				OnPropertyChanged();
+			}
+		}
+
+		public MessageTemplateTypes Type
+		{
+			get { return _type; }
+			set
+			{
+				_type = value;
+				OnPropertyChanged();
+			}
+		}
+
+		public bool HasResults { get { return Results.Count > 0; } }
+
+		public string ScopeTitle { get { return _scope.GetEnumDescription(); } }
+
+		public ObservableCollection<object> Results { get; private set; }
+
+
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
+		{
+			PropertyChangedEventHandler handler = PropertyChanged;
+			if (handler != null)
+				handler(this, new PropertyChangedEventArgs(propertyName));
+		}
+
+		/// <summary>
+		/// Results are cleared before the request, so the list stays empty while "Loading..." is
+		/// shown.
+		/// </summary>
+		private void PerformSearch()
+		{
+			IsLoading = true;
+			Results.Clear();
+
+				PerformSearchAsync();
+			}
+			public event EventHandler<Framework.EventArgs<string>> Auth_Error;
+		protected virtual void OnAuth_Error(string error)
+		{
+
+			Auth_Error?.Invoke(this, new Framework.EventArgs<string>(error));
+		}
+		private void PerformSearchAsync()
+		{
+			// User maps to "private" and Team to "shared"; any other scope falls back to
+			// "private".
+			string api = "private";
+			string templatescopeS = Scope.ToString();
+			templatescopeS = templatescopeS.ToLower();
+			if (templatescopeS == "user")
+			{
+				api = "private";
+			}
+			if(templatescopeS == "team")
+			{
+				api = "shared";
+			}
+			// At the root key1 stays null and the query ends in "folder=" with no value, e.g.
+			// "/templates.json?scope=shared&folder=".
+			string key1 = null;
+			if(_folder!=null)
+			key1 = _folder.Key;
+
+			try
+			{
+				var appState = Container<IAppState>.Resolve();
+				var urlhelpers = "/templates.json?scope=" + api + "&folder=" + key1;
+				string api1 = Api<JoinedApiResponse>.ApiUrl.ToString();
+				var url = api1 + urlhelpers;
+				var request = WebRequest.Create(url) as HttpWebRequest;
+				if (request != null)
+				{
+					request.Method = "GET";
+					request.ContentType = "application/json";
+					// Each header value comes from an application resource; if a key is missing,
+					// ToString on null throws and the catch shows the generic error.
+					request.Headers.Add("access-token", Application.Current.Resources["Token"].ToString());
+					request.Headers.Add("client", Application.Current.Resources["clint"].ToString());
+					request.Headers.Add("uid", Application.Current.Resources["uid"].ToString());
+					request.Headers.Add("token-type", Application.Current.Resources["tokentype"].ToString());
+					request.Headers.Add("expiry", Application.Current.Resources["expiry"].ToString());
+					using (Stream stream = request.GetResponse().GetResponseStream())
+					{
+						using (StreamReader sr = new StreamReader(stream))
+						{
+							string result = sr.ReadToEnd();
+							// Loading is switched off before parsing, so a malformed body still
+							// leaves the indicator hidden when the catch runs.
+							IsLoading = false;
+							JObject ojObject = JObject.Parse(result);
+							// Folders are added before templates, so they always list first.
+							foreach (JToken token in ojObject["folders"])
+							{
+								foldermodel response1 = JsonConvert.DeserializeObject<foldermodel>(token.ToString());
+								Folder f1 = new Folder();
+								f1.Name=response1.name;
+								f1.Key = response1.key;
+								f1.Children = response1.items_count;
+								Results.Add(f1);
+
+							}
+
+							foreach (JToken token in ojObject["templates"])
+							{
+								TemplateResponseViewModel gh = JsonConvert.DeserializeObject<TemplateResponseViewModel>(token.ToString());
+								MessageTemplate TemplateApiModel = new MessageTemplate();
+								TemplateApiModel.Key = gh.key;
+								TemplateApiModel.Title = gh.name;
+								TemplateApiModel.Subject = gh.subject;
+								Results.Add(TemplateApiModel);
+							}
+							// HasResults is computed from Results, and collection changes do not
+							// notify it, so it is raised here by hand.
+							OnPropertyChanged("IsLoading");
+							OnPropertyChanged("HasResults");
+
+						}
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				string ex = e.Message.ToString();
+				// A 401 is recognised only by this exact message text; any other status or wording
+				// takes the generic branch.
+				if (ex == "The remote server returned an error: (401) Unauthorized.")
+				{
+					// The window closes before Auth_Error is raised, so subscribers get the event
+					// after the picker is gone.
+					Close();
+					OnAuth_Error("test");
+					IsLoading = false;
+					OnPropertyChanged("IsLoading");
+					MessageBox.Show("You need to sign in or sign up before continuing.", "Session Expire", MessageBoxButton.OK,
+					MessageBoxImage.Exclamation);
+				}
+				else {
+					IsLoading = false;
+					OnPropertyChanged("IsLoading");
+				
+					MessageBox.Show("An error has occured while executing your request, please try again", "Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Fetches the full template, including its body, by key and passes it on through
+		/// MessageTemplateSelected.
+		/// </summary>
+		private void UseTemplate(MessageTemplate template)
+		{
+			var appState = Container<IAppState>.Resolve();
+
+			var url = string.Format("/templates/{0}.json", template.Key);
+			
+				IsLoading = true;
+				string api = Api<JoinedApiResponse>.ApiUrl.ToString();
+				url = api + url;
+				try
+			{
+				var request = WebRequest.Create(url) as HttpWebRequest;
+				if (request != null)
+				{
+					request.Method = "GET";
+					request.ContentType = "application/json";
+					request.Headers.Add("access-token", Application.Current.Resources["Token"].ToString());
+					request.Headers.Add("client", Application.Current.Resources["clint"].ToString());
+					request.Headers.Add("uid", Application.Current.Resources["uid"].ToString());
+					request.Headers.Add("token-type", Application.Current.Resources["tokentype"].ToString());
+					request.Headers.Add("expiry", Application.Current.Resources["expiry"].ToString());
+					using (Stream stream = request.GetResponse().GetResponseStream())
+					{
+						using (StreamReader sr = new StreamReader(stream))
+						{
+							string result = sr.ReadToEnd();
+							IsLoading = false;
+							OnPropertyChanged("IsLoading");
+							// The template title is filled from the subject, so Title and Subject
+							// are always equal here.
+							var reponse = new JavaScriptSerializer().Deserialize<MessagetempViewmodel>(result);
+							MessageTemplate temp = new MessageTemplate();
+							temp.Body = reponse.template.body;
+							temp.Title = reponse.template.subject;
+							temp.Key = reponse.template.key;
+							temp.Type = reponse.template.type;
+							temp.Subject = reponse.template.subject;
+							// The event is raised before Close, so handlers run while the window
+							// is still open.
+							OnMessageTemplateSelected(temp);
+
+							Close();
+						}
+					}
+				}
+				}
+				catch (Exception e)
+				{
+					string ex = e.Message.ToString();
+					IsLoading = false;
+					// The window closes on every failure, whether or not the failure is a 401.
+					Close();
+					OnPropertyChanged("IsLoading");
+				// On a 401 the template sent out has the error text in every field; subscribers
+				// can only tell it apart from a real template by that text.
+				if (ex == "The remote server returned an error: (401) Unauthorized.")
+				{
+					MessageTemplate templateapimodel = new MessageTemplate();
+					templateapimodel.Body = "The remote server returned an error: (401) Unauthorized.";
+					templateapimodel.Title = "The remote server returned an error: (401) Unauthorized.";
+					templateapimodel.Key = "The remote server returned an error: (401) Unauthorized.";
+					templateapimodel.Type = "The remote server returned an error: (401) Unauthorized.";
+					templateapimodel.Subject = "The remote server returned an error: (401) Unauthorized.";
+					OnMessageTemplateSelected(templateapimodel);
+				}
+				else
+				{
+			        MessageBox.Show("An error has occured while executing your request, please try again", "Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+				}
+			}
+		}
+
+		protected virtual void OnMessageTemplateSelected(MessageTemplate obj)
+		{
+			EventHandler<Framework.EventArgs<MessageTemplate>> handler = MessageTemplateSelected;
+			if (handler != null) handler(this, new Framework.EventArgs<MessageTemplate>(obj));
+		}
+
+		/// <summary>
+		/// Focus goes to the search box, and the root of the current scope is listed as soon as the
+		/// window opens.
+		/// </summary>
+		private void Window_Loaded(object sender, RoutedEventArgs e)
+		{
+			SearchTextBox.RealFocus();
+
+			PerformSearch();
+		}
+
+		private void SelectTemplateWindow_OnPreviewKeyUp(object sender, KeyEventArgs e)
+		{
+			if (e.Key == Key.Escape) Close();
+		}
+
+		private void SearchTextBox_TextChanged(object sender, TextChangedEventArgs e)
+		{
+			_flipper.Delay();
+		}
+
+		/// <summary>
+		/// A template double-click fetches that template and closes the window. A folder
+		/// double-click opens that folder within the same scope.
+		/// </summary>
+		private void ListItem_DoubleClicked(object sender, MouseButtonEventArgs e)
+		{
+			var frameworkElement = (FrameworkElement)e.OriginalSource;
+			var item = frameworkElement.DataContext;
+			if (item is MessageTemplate)
+			{
+				UseTemplate((MessageTemplate)item);
+			}
+
+			if (item is Folder)
+			{
+				_folder = (Folder)item;
+				PerformSearch();
+			}
+		}
+	}
+}

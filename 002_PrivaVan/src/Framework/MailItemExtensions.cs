@@ -1,0 +1,71 @@
+using Microsoft.Office.Interop.Outlook;
+using System.Collections.Generic;
+
+namespace PrivaVan.Framework
+{
+    public static class MailItemExtensions
+    {
+        private const string PR_SMTP_ADDRESS = "http://schemas.microsoft.com/mapi/proptag/0x39FE001E";
+
+        public static List<string> GetResolvedContacts(this MailItem mailItem)
+        {
+            // Resolve first so the Resolved check below sees every recipient that can be matched;
+            // unresolved ones are skipped and never listed.
+            mailItem.Recipients.ResolveAll();
+
+            var returnSource = new List<string>();
+            foreach (Recipient recipient in mailItem.Recipients)
+            {
+                if (recipient.Resolved)
+                {
+                    PropertyAccessor recipientPA = recipient.PropertyAccessor;
+                    // Reads the SMTP address through the MAPI tag so the result is an address
+                    // rather than a directory entry; ToString assumes the property is present.
+                    string SMTPAddress = recipientPA.GetProperty(PR_SMTP_ADDRESS).ToString();
+                    returnSource.Add(string.Format("\"{0}\" <{1}>", recipient.Name, SMTPAddress));
+
+                }
+            }
+
+            return returnSource;
+        }
+
+        public static List<string> GetResolvedContacts(this AppointmentItem appointment)
+        {
+            appointment.Recipients.ResolveAll();
+
+            // To get the entry ID of the organizer
+            string dnNamePropTag = "http://schemas.microsoft.com/mapi/proptag/0x00410102";
+            // Reads the binary value behind the 0x00410102 tag and turns it into a string for
+            // comparison with each recipient's EntryID.
+            string exchangeDn = appointment.PropertyAccessor.BinaryToString(
+                appointment.PropertyAccessor.GetProperty(dnNamePropTag));
+
+            // To get recipient info
+            var returnSource = new List<string>();
+            foreach (Recipient recipient in appointment.Recipients)
+            {
+                if (recipient.Resolved)
+                {
+                    PropertyAccessor recipientPA = recipient.PropertyAccessor;
+                    string SMTPAddress = recipientPA.GetProperty(PR_SMTP_ADDRESS).ToString();
+                    // Drops the recipient whose EntryID equals that string, so the organizer is
+                    // left out; every other resolved recipient is kept.
+                    if(recipient.EntryID!=exchangeDn)
+                        returnSource.Add(string.Format("\"{0}\" <{1}>", recipient.Name, SMTPAddress));
+
+                }
+            }
+
+            return returnSource;
+        }
+
+        public static List<string> GetResolvedContacts(this MeetingItem meetingItem)
+        {
+            // False means no appointment is created when none exists yet; the list comes from the
+            // appointment's recipients, not the request's.
+            var appointment = meetingItem.GetAssociatedAppointment(false);
+            return GetResolvedContacts(appointment);
+        }
+    }
+}
