@@ -38,3 +38,11 @@ namespace Valradex.Enterprise.Annotations {
     WithMembers = Itself | Members
   }
 }
+
+namespace Valradex.Enterprise.Annotations {
+  /// <summary>
+  /// Marks the method that raises PropertyChanged for the property it is given.
+  /// </summary>
+  [AttributeUsage(AttributeTargets.Method)]
+  public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute { }
+}

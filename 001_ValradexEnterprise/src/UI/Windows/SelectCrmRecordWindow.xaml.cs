@@ -165,6 +165,7 @@ namespace Valradex.Enterprise.UI.Windows
 
 		private void ScopeSelector_OnClick(object sender, RoutedEventArgs e)
 		{
+			Scope = (CrmScopes)Enum.Parse(typeof(CrmScopes), (string)((FrameworkElement)sender).Tag);
 			SearchTextBox.RealFocus();
 		}
 

@@ -16,6 +16,7 @@ using MessageTemplate = Valradex.Enterprise.Framework.Entities.MessageTemplate;
 using Valradex.Enterprise.Framework.Api.Response;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using System.Web;
 using System.Web.Script.Serialization;
 using JsonSerializer = Newtonsoft.Json.JsonSerializer;
 
@@ -131,8 +132,8 @@ namespace Valradex.Enterprise.UI.Windows
 			{
 				api = "shared";
 			}
-			// At the root key1 stays null and the query ends in "folder=" with no value, e.g.
-			// "/templates.json?scope=shared&folder=".
+			// At the root key1 stays null and the folder has no value, e.g.
+			// "/templates.json?scope=shared&folder=&q=".
 			string key1 = null;
 			if(_folder!=null)
 			key1 = _folder.Key;
@@ -140,7 +141,7 @@ namespace Valradex.Enterprise.UI.Windows
 			try
 			{
 				var appState = Container<IAppState>.Resolve();
-				var urlhelpers = "/templates.json?scope=" + api + "&folder=" + key1;
+				var urlhelpers = "/templates.json?scope=" + api + "&folder=" + key1 + "&q=" + HttpUtility.UrlEncode(SearchTextBox.Text);
 				string api1 = Api<JoinedApiResponse>.ApiUrl.ToString();
 				var url = api1 + urlhelpers;
 				var request = WebRequest.Create(url) as HttpWebRequest;

@@ -121,7 +121,7 @@ namespace Valradex.Enterprise.UI.Windows
 		private void Window_Loaded(object sender, RoutedEventArgs e)
 		{
 			var dialog = new OpenFileDialog();
-            if (dialog.ShowDialog() == DialogResult.OK)
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 VerifyFileExists(dialog.FileName);
             }
@@ -134,7 +134,7 @@ namespace Valradex.Enterprise.UI.Windows
         private void AddFileButton_Click(object sender, RoutedEventArgs e)
         {
             var dialog = new OpenFileDialog();
-            if (dialog.ShowDialog() == DialogResult.OK)
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 VerifyFileExists(dialog.FileName);
             }
