@@ -12,7 +12,6 @@ using Valradex.Enterprise.Framework.Api.Response;
 using Valradex.Enterprise.Framework.Entities;
 using Valradex.Enterprise.Framework.Extensions;
 using Valradex.Enterprise.Framework.Interfaces;
-using Valradex.Enterprise.Plugin.Common;
 using Valradex.Enterprise.UI;
 using Valradex.Enterprise.UI.Windows;
 using PrivaVan.Controls;
@@ -34,6 +33,32 @@ namespace PrivaVan
     {
         public AppState AppState => AppState.Current;
         public StreamManager StreamManager => AppState.StreamManager;
+
+        private NotificationsWindow _notificationsWindow;
+        // Kept in a field: Outlook drops the events of an Inspectors object that nothing holds.
+        private Inspectors _inspectors;
+
+        private void ThisAddIn_Startup(object sender, EventArgs e)
+        {
+            WpfCompatibility.EnsureApplicationResources();
+            AppState.Startup();
+
+            _notificationsWindow = new NotificationsWindow();
+            _notificationsWindow.NotificationClicked += Notifications_NotificationClicked;
+
+            AppState.Authenticated += AppState_Authenticated;
+            StreamManager.NotificationReceived += StreamManager_NotificationReceived;
+
+            _inspectors = Application.Inspectors;
+            _inspectors.NewInspector += Inspectors_NewInspector;
+            Application.ItemSend += Application_ItemSend;
+        }
+
+        private void ThisAddIn_Shutdown(object sender, EventArgs e)
+        {
+            StreamManager.Disconnect();
+            WpfCompatibility.Shutdown();
+        }
 
         private void StreamManager_NotificationReceived(object sender, EventArgs<NotificationMessage> e)
         {
@@ -127,7 +152,7 @@ namespace PrivaVan
             StreamManager.Connect();
         }
 
-        Dictionary<Inspector, InspectorWrapper> InspectorWrappers = new Dictionary<Inspector, InspectorWrapper>();
+        internal Dictionary<Inspector, InspectorWrapper> InspectorWrappers = new Dictionary<Inspector, InspectorWrapper>();
 
         void Application_ItemSend(object item, ref bool cancel)
         {
@@ -195,8 +220,8 @@ namespace PrivaVan
         private void PeformPreflightForMailItem(MailItem item)
         {
             // Without Salesforce logging, the preflight dialog is skipped and the result stays
-            // Send. Tracking still continues.
-            var result = PreflightWindow.PreflightResult.Send;
+            // Skip. Tracking still continues.
+            var result = PreflightWindow.PreflightResult.Skip;
 
             var preflightWindow = new PreflightWindow();
             if (Settings.Default.HasSalesforce && MessageProperties.SalesforceLogging) {
@@ -221,10 +246,10 @@ namespace PrivaVan
                     AllContacts = item.GetResolvedContacts()
                 };
                 
-                // On a plain Send, the preflight window was either never shown or the user skipped
-                // CRM logging, so no preflight data or CRM object is passed on. Only the other
-                // non-cancel results carry them.
-                if (result != PreflightWindow.PreflightResult.Send)
+                // On Skip, the preflight window was either never shown or the user skipped CRM
+                // logging, so no preflight data or CRM object is passed on. Only Continue carries
+                // them.
+                if (result != PreflightWindow.PreflightResult.Skip)
                 {
                     window.PreflightData = preflightData;
                     window.CrmObject = crmObject;
@@ -240,7 +265,7 @@ namespace PrivaVan
 
         private void PeformPreflightForMeetingItem(AppointmentItem appointment)
         {
-            var result = PreflightWindow.PreflightResult.Send;
+            var result = PreflightWindow.PreflightResult.Skip;
 
             var preflightWindow = new PreflightWindow();
             if (Settings.Default.HasSalesforce && MessageProperties.SalesforceLogging) {
@@ -267,7 +292,7 @@ namespace PrivaVan
                     }
                 };
                 
-                if (result != PreflightWindow.PreflightResult.Send)
+                if (result != PreflightWindow.PreflightResult.Skip)
                 {
                     window.PreflightData = preflightData;
                     window.CrmObject = crmObject;

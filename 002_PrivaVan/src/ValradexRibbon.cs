@@ -23,7 +23,6 @@ using Valradex.Enterprise.Framework.Api;
 using Newtonsoft.Json;
 using System.Net.Http;
 using Valradex.Enterprise.Framework.Api.Response;
-using Valradex.Enterprise.Framework.Api.Request;
 
 
 namespace PrivaVan
@@ -573,7 +572,7 @@ namespace PrivaVan
             var meeting = AppState.Current.ActiveInspector().CurrentItem is AppointmentItem item && item.MeetingStatus == OlMeetingStatus.olMeeting;
             if (meeting)
             {
-                window.Type = MessageTemplateTypes.Meeting;
+                window.Type = MessageTemplateTypes.ScheduleMeetingInvite;
             }
 
          

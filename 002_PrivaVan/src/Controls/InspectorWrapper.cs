@@ -9,6 +9,15 @@ namespace PrivaVan.Controls
 {
     class InspectorWrapper
     {
+        public InspectorWrapper(Inspector inspector)
+        {
+            _inspector = inspector;
+            _delegates = new List<EventHandler<EventArgs>>();
+
+            CustomTaskPane = Globals.ThisAddIn.CustomTaskPanes.Add(new ConversationHostControl(), "Valradex", inspector);
+            CustomTaskPane.VisibleChanged += TaskPane_VisibleChanged;
+        }
+
         public CustomTaskPane CustomTaskPane { get; private set; }
 
         /// <summary>

@@ -16,6 +16,7 @@ using Newtonsoft.Json;
 using Valradex.Enterprise.Framework.Api;
 using RestSharp;
 using Settings = PrivaVan.Properties.Settings;
+using App = System.Windows.Application;
 
 namespace PrivaVan.Framework
 {
