@@ -27,8 +27,17 @@ namespace Valradex.Tests
         }
     }
 
-    public class CleanWordHtmlTests
+    public class UtilsTests
     {
+        [Fact]
+        public void PitchIdsAreEightLowerCaseLettersAndDiffer()
+        {
+            var first = Utils.RandomString(8, true);
+
+            Assert.Matches("^[a-z]{8}$", first);
+            Assert.NotEqual(first, Utils.RandomString(8, true));
+        }
+
         [Fact]
         public void DropsWordMarkupAndKeepsTheContent()
         {
