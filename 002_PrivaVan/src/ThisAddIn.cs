@@ -52,6 +52,11 @@ namespace PrivaVan
             _inspectors = Application.Inspectors;
             _inspectors.NewInspector += Inspectors_NewInspector;
             Application.ItemSend += Application_ItemSend;
+
+            // The activity pane in Outlook's main window.
+            var activityHost = new System.Windows.Forms.UserControl();
+            activityHost.Controls.Add(new System.Windows.Forms.Integration.ElementHost { Dock = System.Windows.Forms.DockStyle.Fill, Child = new ActivityControl() });
+            CustomTaskPanes.Add(activityHost, "Valradex Activity", Application.ActiveExplorer()).Visible = true;
         }
 
         private void ThisAddIn_Shutdown(object sender, EventArgs e)

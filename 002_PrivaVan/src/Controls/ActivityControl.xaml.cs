@@ -1,12 +1,16 @@
 using Valradex.Enterprise.Framework;
 using Valradex.Enterprise.Framework.Api;
+using Valradex.Enterprise.Framework.Api.Response;
 using Valradex.Enterprise.Framework.Entities;
 using Valradex.Enterprise.Framework.Interfaces;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using System.Web;
 using System.Windows;
 using System.Windows.Input;
 
@@ -61,6 +65,23 @@ namespace PrivaVan.Controls
 
         private void LoadConversationsAsync()
         {
+            var endpoint = string.Format("/api/conversations.json?auth_token={0}", HttpUtility.UrlEncode(AppState.AuthToken));
+            Api<JoinedApiResponse>.PerformApiGetRequest(endpoint,
+                (result, json) =>
+                {
+                    IsLoading = false;
+
+                    foreach (var conversation in JObject.Parse(json)["conversations"])
+                    {
+                        Conversations.Add(JsonConvert.DeserializeObject<Conversation>(conversation.ToString()));
+                    }
+
+                    OnPropertyChanged("HasResults");
+                },
+                error =>
+                {
+                    IsLoading = false;
+                });
         }
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
