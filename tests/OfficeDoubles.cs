@@ -76,4 +76,10 @@ namespace Valradex.Tests
         public Recipients Recipients { get; } = new FakeRecipients();
         public PropertyAccessor PropertyAccessor { get; } = new FakePropertyAccessor();
     }
+
+    public class FakeRibbonUI : Microsoft.Office.Core.IRibbonUI
+    {
+        public void Invalidate() { }
+        public void InvalidateControl(string ControlID) { }
+    }
 }
