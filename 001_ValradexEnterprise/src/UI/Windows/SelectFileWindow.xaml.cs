@@ -67,8 +67,6 @@ namespace Valradex.Enterprise.UI.Windows
 
         public ObservableCollection<object> Results { get; private set; }
 
-        public bool HasResults => Results.Count > 0;
-
         private void PerformSearch()
         {
             IsLoading = true;
@@ -109,7 +107,6 @@ namespace Valradex.Enterprise.UI.Windows
                             thumbnail_url = document.thumbnail_url
                         });
                     }
-                    OnPropertyChanged(nameof(HasResults));
                 }
             }
             catch (WebException e) when ((e.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.Unauthorized)
