@@ -30,10 +30,8 @@ namespace PrivaVan.Properties
 
         private static Bitmap Load(string name)
         {
-            using (var stream = typeof(Resources).Assembly.GetManifestResourceStream("PrivaVan.Resources.Images." + name + ".png"))
-            {
-                return new Bitmap(stream);
-            }
+            // GDI+ reads from the stream for the bitmap's whole life, so it stays open.
+            return new Bitmap(typeof(Resources).Assembly.GetManifestResourceStream("PrivaVan.Resources.Images." + name + ".png"));
         }
     }
 }
