@@ -11,11 +11,11 @@ namespace Microsoft.Office.Interop.Outlook
 
     public enum OlItemType { olMailItem = 0 }
 
-    public enum OlMeetingStatus { olNonMeeting = 0, olMeeting = 1 }
+    public enum OlMeetingStatus { olMeeting = 1 }
 
-    public enum OlInspectorClose { olSave = 0, olDiscard = 1, olPromptForSave = 2 }
+    public enum OlInspectorClose { olDiscard = 1 }
 
-    public enum OlBodyFormat { olFormatUnspecified = 0, olFormatPlain = 1, olFormatHTML = 2, olFormatRichText = 3 }
+    public enum OlBodyFormat { olFormatHTML = 2 }
 
     public enum OlDefaultFolders { olFolderSentMail = 5 }
 

@@ -37,9 +37,7 @@ namespace Valradex.Enterprise.Annotations {
     /// <summary> Entity marked with attribute and all its members considered used </summary>
     WithMembers = Itself | Members
   }
-}
 
-namespace Valradex.Enterprise.Annotations {
   /// <summary>
   /// Marks the method that raises PropertyChanged for the property it is given.
   /// </summary>

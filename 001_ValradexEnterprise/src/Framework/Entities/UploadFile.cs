@@ -76,7 +76,8 @@ namespace Valradex.Enterprise.Framework.Entities
         /// <summary>
         /// Uploads the file under its Filename into folder, with the session headers. Answers "1"
         /// when it is stored (UploadResponse filled), "0" when the name exists, "3" when the
-        /// session has expired and "2" on any other failure.
+        /// session has expired and "2" when the server refuses the upload otherwise. An exception
+        /// (no connection, a file that can't be read) goes to the caller.
         /// </summary>
         public string POSTfile(UploadFile file, string folder)
         {
