@@ -62,7 +62,7 @@ namespace Valradex.Enterprise.Framework.Api
         private static void PerformRequest(Uri baseUri, string path, Action<WebRequest> prepare,
             Action<T, String> success, Action<String> failure)
         {
-            var cache = new System.Net.Cache.HttpRequestCachePolicy(System.Net.Cache.HttpRequestCacheLevel.CacheIfAvailable);
+            var cache = new System.Net.Cache.HttpRequestCachePolicy(System.Net.Cache.HttpRequestCacheLevel.Default);
             // The path is resolved against the base URI; a path starting with "/" replaces the
             // "/api/" part, for example "/x" gives the host root plus "x".
             var request = WebRequest.Create(new Uri(baseUri, path));
@@ -83,7 +83,7 @@ namespace Valradex.Enterprise.Framework.Api
         private static void PerformRequestGET(Uri baseUri, string path, Action<WebRequest> prepare,
             Action<T, String> success, Action<String> failure)
         {
-            var cache = new System.Net.Cache.HttpRequestCachePolicy(System.Net.Cache.HttpRequestCacheLevel.CacheIfAvailable);
+            var cache = new System.Net.Cache.HttpRequestCachePolicy(System.Net.Cache.HttpRequestCacheLevel.Default);
             var request = WebRequest.Create(new Uri(baseUri, path));
 
             request.Method = "GET";
@@ -225,11 +225,12 @@ namespace Valradex.Enterprise.Framework.Api
             Action<JoinedApiResponse, String> success, Action<String> failure)
         {
             PerformApiRequest(path, request => {
+                request.ContentType = "application/x-www-form-urlencoded";
                 using (var requestStream = request.GetRequestStream())
                 {
-                    // Builds a form body like "a=1&b=2"; keys and values are not URL-encoded, and
-                    // a null value becomes an empty string.
-                    byte[] buffer = Encoding.UTF8.GetBytes(String.Join("&", parameters.Select(x => x.Key + "=" + x.Value)));
+                    // Builds a form body like "a=1&b=2" with each value URL-encoded; a null value
+                    // becomes an empty string.
+                    byte[] buffer = Encoding.UTF8.GetBytes(String.Join("&", parameters.Select(x => x.Key + "=" + System.Web.HttpUtility.UrlEncode(x.Value?.ToString()))));
                     requestStream.Write(buffer, 0, buffer.Length);
                 }
             }, (result, json) => {

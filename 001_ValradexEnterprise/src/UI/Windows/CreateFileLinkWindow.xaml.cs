@@ -103,6 +103,7 @@ namespace Valradex.Enterprise.UI.Windows {
 			Api<CreateFileLinkResponse>.PerformApiRequest("/api/file_link/create.json", request => { 
 				((System.Net.HttpWebRequest)request).Accept = "application/json";
 				request.Method = "POST";
+				request.ContentType = "application/x-www-form-urlencoded";
 				var appState = Container<IAppState>.Resolve();
 
 				var parms = new Dictionary<string, string> {
@@ -125,9 +126,9 @@ namespace Valradex.Enterprise.UI.Windows {
 				}
 				using (Stream reqStream = request.GetRequestStream()) {
 					// Every document adds a repeated documents[] field, e.g. two files give
-					// documents[]=k1&documents[]=k2 after the other fields. Nothing here is URL
-					// encoded, so a title with & or = splits into extra fields.
-					byte[] bytes = Encoding.UTF8.GetBytes(string.Join("&", parms.Select(x => x.Key + "=" + x.Value).Concat(Documents.Select(d => "documents[]=" + d.Key))));
+					// documents[]=k1&documents[]=k2 after the other fields. Every value is URL
+					// encoded, so a title with & or = stays one field.
+					byte[] bytes = Encoding.UTF8.GetBytes(string.Join("&", parms.Select(x => x.Key + "=" + System.Web.HttpUtility.UrlEncode(x.Value)).Concat(Documents.Select(d => "documents[]=" + System.Web.HttpUtility.UrlEncode(d.Key)))));
 					reqStream.Write(bytes, 0, bytes.Length);
 				}
 			}, (result, json) => {

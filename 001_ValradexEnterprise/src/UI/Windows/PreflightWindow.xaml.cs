@@ -59,6 +59,7 @@ namespace Valradex.Enterprise.UI.Windows {
 			Api<JoinedApiResponse>.PerformApiRequest("/api/email/deliver_preflight.json", request => { 
 				((System.Net.HttpWebRequest)request).Accept = "application/json";
 				request.Method = "POST";
+				request.ContentType = "application/x-www-form-urlencoded";
 				var appState = Container<IAppState>.Resolve();
 
 				var parms = new Dictionary<string, string> {
@@ -66,9 +67,9 @@ namespace Valradex.Enterprise.UI.Windows {
 					{ "auth_token", appState.AuthToken }
 				};
 				using (Stream reqStream = request.GetRequestStream()) {
-					// Values are joined without URL encoding, so a contact list or token holding &
-					// or = changes the form fields the server sees.
-					byte[] bytes = Encoding.UTF8.GetBytes(string.Join("&", parms.Select(x => x.Key + "=" + x.Value)));
+					// Values are URL encoded, so a contact list or token holding &, = or + reaches
+					// the server as sent.
+					byte[] bytes = Encoding.UTF8.GetBytes(string.Join("&", parms.Select(x => x.Key + "=" + System.Web.HttpUtility.UrlEncode(x.Value))));
 					reqStream.Write(bytes, 0, bytes.Length);
 				}
 			}, (result, json) => {
