@@ -86,7 +86,7 @@ namespace Valradex.Enterprise.UI.Views
         /// On success the inputs stay disabled and the loading overlay stays shown; only the
         /// failure and exception paths restore them.
         /// </summary>
-        private void PerformLogin(string email, string password)
+        private async void PerformLogin(string email, string password)
         {
             try
             {
@@ -102,9 +102,11 @@ namespace Valradex.Enterprise.UI.Views
                         {"password", password},
                     };
                     var content = new FormUrlEncodedContent(values);
+                    // Awaited, so the UI thread keeps drawing the loading overlay while the
+                    // request runs.
                     var response = client.PostAsync(url, content);
-                    var responseString = response.Result.Content.ReadAsStringAsync();
-                    var str = responseString.Result;
+                    var responseString = (await response).Content.ReadAsStringAsync();
+                    var str = await responseString;
                     if (response.Result.StatusCode == HttpStatusCode.OK)
                     {
                         var res = new JavaScriptSerializer().Deserialize<SigninResponseModel>(str);
@@ -171,7 +173,7 @@ namespace Valradex.Enterprise.UI.Views
             {
                 // Restores the form the same way as a non-200 status, using the exception's
                 // message as the text.
-                Dispatcher.BeginInvoke(DispatcherPriority.Input,
+                _ = Dispatcher.BeginInvoke(DispatcherPriority.Input,
                     new Action(delegate
                     {
                         System.Windows.MessageBox.Show(e.Message, "Unable to connect", MessageBoxButton.OK,
@@ -203,12 +205,13 @@ namespace Valradex.Enterprise.UI.Views
         {
             try
             {
-                var diskId = new ManagementObject("win32_logicaldisk.deviceid=\"C:\"");
+                using var diskId = new ManagementObject("win32_logicaldisk.deviceid=\"C:\"");
                 diskId.Get();
-                var managementClass = new ManagementClass("win32_processor");
+                using var managementClass = new ManagementClass("win32_processor");
+                using var instances = managementClass.GetInstances();
 
                 // Returns on the first instance, so only one processor is ever used.
-                foreach (var o in managementClass.GetInstances())
+                foreach (var o in instances)
                 {
                     var managementObject = (ManagementObject) o;
                     return managementObject.Properties["processorID"].Value.ToString() + diskId["VolumeSerialNumber"];

@@ -56,7 +56,7 @@ namespace Valradex.Enterprise.UI.Windows {
 			NameTextBox.RealFocus();
 		}
 
-		private void SaveButton_Click(object sender, RoutedEventArgs e) {
+		private async void SaveButton_Click(object sender, RoutedEventArgs e) {
 			if (string.IsNullOrWhiteSpace(NameTextBox.Text)) {
 				MessageBox.Show("The template name is required.", "Missing required field", MessageBoxButton.OK, MessageBoxImage.Warning);
 				return;
@@ -75,8 +75,7 @@ namespace Valradex.Enterprise.UI.Windows {
                 choice = "private";
             }
 
-            // The request below blocks the UI thread on .Result, so the spinner shown here is not
-            // redrawn until the call returns.
+            // The request below is awaited, so the spinner shown here keeps drawing while it runs.
             EnableControls(false);
             var apiUrl = Api<JoinedApiResponse>.ApiUrl.ToString();
 
@@ -84,83 +83,110 @@ namespace Valradex.Enterprise.UI.Windows {
             string uri = apiUrl + url;
 
 
-            using (var client = new HttpClient())
+            try
             {
-                var values = new Dictionary<string, string>
+                using (var client = new HttpClient())
                 {
-                    { "name", NameTextBox.Text},
-                    {"scope", choice },
-                    {"subject", Subject },
-
-                    {"body",Body }
-
-                };
-
-                var content = new FormUrlEncodedContent(values);
-                // Session headers come from application resources by fixed keys; a missing key
-                // throws here, before any request is made.
-                content.Headers.Add("access-token", Application.Current.Resources["Token"].ToString());
-                content.Headers.Add("client", Application.Current.Resources["clint"].ToString());
-                content.Headers.Add("uid", Application.Current.Resources["uid"].ToString());
-                content.Headers.Add("token-type", Application.Current.Resources["tokentype"].ToString());
-
-                content.Headers.Add("expiry", Application.Current.Resources["expiry"].ToString());
-
-                var response = client.PostAsync(uri, content);
-                var result = response.Result.Content.ReadAsStringAsync();
-                var check = result.Result;
-
-
-                // The body is parsed as JSON whatever the status code, so a non-JSON reply throws
-                // here.
-                JObject parsedObj = JObject.Parse(check);
-               
-                EnableControls(true);
-                // A 200 reply alone is not enough; it also needs success with the text True.
-                if (response.Result.StatusCode == HttpStatusCode.OK)
-                {
-                    if (parsedObj["success"] != null)
+                    var values = new Dictionary<string, string>
                     {
+                        { "name", NameTextBox.Text},
+                        {"scope", choice },
+                        {"subject", Subject },
+
+                        {"body",Body }
+
+                    };
+
+                    var content = new FormUrlEncodedContent(values);
+                    // Session headers come from application resources by fixed keys; a missing key
+                    // throws here, before any request is made.
+                    content.Headers.Add("access-token", Application.Current.Resources["Token"].ToString());
+                    content.Headers.Add("client", Application.Current.Resources["clint"].ToString());
+                    content.Headers.Add("uid", Application.Current.Resources["uid"].ToString());
+                    content.Headers.Add("token-type", Application.Current.Resources["tokentype"].ToString());
+
+                    content.Headers.Add("expiry", Application.Current.Resources["expiry"].ToString());
+
+                    var response = client.PostAsync(uri, content);
+                    var result = (await response).Content.ReadAsStringAsync();
+                    var check = await result;
 
 
-                        // A JSON true converts to "True", so this string comparison matches a
-                        // boolean true.
-                        string IsSuccess = ((object)parsedObj["success"]).ToString();
-
-                        if (IsSuccess == "True")
+                    // The body is parsed as JSON whatever the status code, so a non-JSON reply throws
+                    // here and goes to the catch below.
+                    JObject parsedObj = JObject.Parse(check);
+               
+                    EnableControls(true);
+                    // A 200 reply alone is not enough; it also needs success with the text True.
+                    if (response.Result.StatusCode == HttpStatusCode.OK)
+                    {
+                        if (parsedObj["success"] != null)
                         {
 
 
+                            // A JSON true converts to "True", so this string comparison matches a
+                            // boolean true.
+                            string IsSuccess = ((object)parsedObj["success"]).ToString();
 
-                            MessageBox.Show("Your template has been saved successfully", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
+                            if (IsSuccess == "True")
+                            {
 
-                            Close();
 
+
+                                MessageBox.Show("Your template has been saved successfully", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
+
+                                Close();
+
+
+
+                            }
+                            else
+                            {
+                                MessageBox.Show(response.Result.ReasonPhrase, "Unable to save template", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            }
 
 
                         }
                         else
                         {
-                            MessageBox.Show(response.Result.ReasonPhrase, "Unable to save template", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            // When success is absent the body is expected to have a non-empty errors
+                            // array; only its first entry is shown.
+                            var ErrorResult = parsedObj["errors"];
+
+                            string ss = ((object)ErrorResult.First()).ToString();
+
+
+                            // This exact server text marks an expired session; the window closes and
+                            // Auth_Error is raised before the message box appears.
+                            if (ss == "You need to sign in or sign up before continuing.")
+                            {
+                                Close();
+                                OnAuth_Error(ss);
+
+                                MessageBox.Show(ss, "Session Expire", MessageBoxButton.OK, MessageBoxImage.Warning);
+
+
+
+                            }
+                            else
+                            {
+                                MessageBox.Show(ss, "Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            }
                         }
 
 
                     }
                     else
                     {
-                        // When success is absent the body is expected to have a non-empty errors
-                        // array; only its first entry is shown.
                         var ErrorResult = parsedObj["errors"];
 
                         string ss = ((object)ErrorResult.First()).ToString();
 
 
-                        // This exact server text marks an expired session; the window closes and
-                        // Auth_Error is raised before the message box appears.
                         if (ss == "You need to sign in or sign up before continuing.")
                         {
                             Close();
-                            OnAuth_Error("test");
+                            OnAuth_Error(ss);
 
                             MessageBox.Show(ss, "Session Expire", MessageBoxButton.OK, MessageBoxImage.Warning);
 
@@ -169,39 +195,22 @@ namespace Valradex.Enterprise.UI.Windows {
                         }
                         else
                         {
-                            MessageBox.Show(ss, "Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            // Failures other than an expired session show the HTTP reason phrase, not
+                            // the server's error text.
+                            MessageBox.Show(response.Result.ReasonPhrase, "Unable to save template", MessageBoxButton.OK, MessageBoxImage.Warning);
                         }
-                    }
-
-
-                }
-                else
-                {
-                    var ErrorResult = parsedObj["errors"];
-
-                    string ss = ((object)ErrorResult.First()).ToString();
-
-
-                    if (ss == "You need to sign in or sign up before continuing.")
-                    {
-                        Close();
-                        OnAuth_Error("test");
-
-                        MessageBox.Show(ss, "Session Expire", MessageBoxButton.OK, MessageBoxImage.Warning);
-
-
-
-                    }
-                    else
-                    {
-                        // Failures other than an expired session show the HTTP reason phrase, not
-                        // the server's error text.
-                        MessageBox.Show(response.Result.ReasonPhrase, "Unable to save template", MessageBoxButton.OK, MessageBoxImage.Warning);
-                    }
                     
-                }
+                    }
                 
 
+                }
+            }
+            catch (Exception ex)
+            {
+                // No connection, a reply that is not JSON or a missing session value: the
+                // form comes back so the user can try again.
+                EnableControls(true);
+                MessageBox.Show(ex.Message, "Unable to save template", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
 
 

@@ -108,6 +108,8 @@ namespace Valradex.Enterprise.UI.Windows
 
 			Api<JoinedApiResponse>.PerformApiGetRequest(url, (result, json) =>
 			{
+				// The reply of a query that the user has since changed is dropped.
+				if (query != SearchTextBox.Text) return;
 				IsLoading = false;
 
 				JObject obj = JObject.Parse(json);

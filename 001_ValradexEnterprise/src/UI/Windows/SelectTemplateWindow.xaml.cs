@@ -108,6 +108,7 @@ namespace Valradex.Enterprise.UI.Windows
 		{
 			IsLoading = true;
 			Results.Clear();
+			OnPropertyChanged("HasResults");
 
 				PerformSearchAsync();
 			}
@@ -117,8 +118,12 @@ namespace Valradex.Enterprise.UI.Windows
 
 			Auth_Error?.Invoke(this, new Framework.EventArgs<string>(error));
 		}
-		private void PerformSearchAsync()
+		private int _searches;
+		private async void PerformSearchAsync()
 		{
+			// Only the newest search fills the list; the reply of one that a newer search
+			// replaced is dropped.
+			var search = ++_searches;
 			// User maps to "private" and Team to "shared"; any other scope falls back to
 			// "private".
 			string api = "private";
@@ -156,11 +161,13 @@ namespace Valradex.Enterprise.UI.Windows
 					request.Headers.Add("uid", Application.Current.Resources["uid"].ToString());
 					request.Headers.Add("token-type", Application.Current.Resources["tokentype"].ToString());
 					request.Headers.Add("expiry", Application.Current.Resources["expiry"].ToString());
-					using (Stream stream = request.GetResponse().GetResponseStream())
+					// Awaited, so the window keeps drawing the loading indicator while it waits.
+					using (Stream stream = (await request.GetResponseAsync()).GetResponseStream())
 					{
 						using (StreamReader sr = new StreamReader(stream))
 						{
-							string result = sr.ReadToEnd();
+							string result = await sr.ReadToEndAsync();
+							if (search != _searches) return;
 							// Loading is switched off before parsing, so a malformed body still
 							// leaves the indicator hidden when the catch runs.
 							IsLoading = false;
@@ -197,15 +204,16 @@ namespace Valradex.Enterprise.UI.Windows
 			}
 			catch (Exception e)
 			{
+				if (search != _searches) return;
 				string ex = e.Message.ToString();
-				// A 401 is recognised only by this exact message text; any other status or wording
-				// takes the generic branch.
-				if (ex == "The remote server returned an error: (401) Unauthorized.")
+				// A 401 is recognised by the reply's status, whatever the language of the message;
+				// any other failure takes the generic branch.
+				if ((e as WebException)?.Response is HttpWebResponse reply && reply.StatusCode == HttpStatusCode.Unauthorized)
 				{
 					// The window closes before Auth_Error is raised, so subscribers get the event
 					// after the picker is gone.
 					Close();
-					OnAuth_Error("test");
+					OnAuth_Error(ex);
 					IsLoading = false;
 					OnPropertyChanged("IsLoading");
 					MessageBox.Show("You need to sign in or sign up before continuing.", "Session Expire", MessageBoxButton.OK,
@@ -279,7 +287,7 @@ namespace Valradex.Enterprise.UI.Windows
 					OnPropertyChanged("IsLoading");
 				// On a 401 the template sent out has the error text in every field; subscribers
 				// can only tell it apart from a real template by that text.
-				if (ex == "The remote server returned an error: (401) Unauthorized.")
+				if ((e as WebException)?.Response is HttpWebResponse reply && reply.StatusCode == HttpStatusCode.Unauthorized)
 				{
 					MessageTemplate templateapimodel = new MessageTemplate();
 					templateapimodel.Body = "The remote server returned an error: (401) Unauthorized.";
