@@ -64,33 +64,44 @@ namespace Valradex.Enterprise.UI.Views
                     return;
                 }
 
-                // bool.Parse throws on a missing value or one that is not "true" or "false", and
-                // nothing here catches it. Only Token is set, not accesstoken, client or uid.
-                var loginResponse = new LoginResponse
+                // bool.Parse throws on a missing value or one that is not "true" or "false"; the
+                // login then fails as above. Only Token is set, not accesstoken, client or uid.
+                LoginResponse loginResponse;
+                try
                 {
-                    Token = result["token"],
-                    Defaults = new UserDefaults
+                    loginResponse = new LoginResponse
                     {
-                        Alert = bool.Parse(result["alert"]),
-                        CanContribute = bool.Parse(result["can_contribute"]),
-                        CanManage = bool.Parse(result["can_manage"]),
-                        IsAdmin = bool.Parse(result["is_admin"]),
-                        HasSalesforce = bool.Parse(result["has_salesforce"]),
-                        RecordMeetings = bool.Parse(result["record_meetings"]),
-                        Notifications = bool.Parse(result["plugin_notifications"]),
-                        StreamToken = result["stream_token"],
-                        SignalUrl = result["signal_url"],
-                        LiveUrl = result["live_url"],
-                        Templates = new UserTemplates
+                        Token = result["token"],
+                        Defaults = new UserDefaults
                         {
-                            Schedule = new MessageTemplate
+                            Alert = bool.Parse(result["alert"]),
+                            CanContribute = bool.Parse(result["can_contribute"]),
+                            CanManage = bool.Parse(result["can_manage"]),
+                            IsAdmin = bool.Parse(result["is_admin"]),
+                            HasSalesforce = bool.Parse(result["has_salesforce"]),
+                            RecordMeetings = bool.Parse(result["record_meetings"]),
+                            Notifications = bool.Parse(result["plugin_notifications"]),
+                            StreamToken = result["stream_token"],
+                            SignalUrl = result["signal_url"],
+                            LiveUrl = result["live_url"],
+                            Templates = new UserTemplates
                             {
-                                Subject = result["templates[schedule][subject]"],
-                                Body = result["templates[schedule][body]"]
+                                Schedule = new MessageTemplate
+                                {
+                                    Subject = result["templates[schedule][subject]"],
+                                    Body = result["templates[schedule][body]"]
+                                }
                             }
                         }
-                    }
-                };
+                    };
+                }
+                catch (Exception ex) when (ex is ArgumentNullException || ex is FormatException)
+                {
+                    MessageBox.Show("Your Salesforce login has failed, please try again", "Login failed",
+                        MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    OnCancelled();
+                    return;
+                }
                 OnAuthenticated(loginResponse);
             }
         }

@@ -105,7 +105,7 @@ namespace Valradex.Enterprise.UI.Windows
 			}
 			if (Apitretuen == "3")
 			{
-				OnAuth_Error("test");
+				OnAuth_Error("You need to sign in or sign up before continuing.");
 			}
 		}
 
