@@ -479,9 +479,9 @@ namespace PrivaVan
             {
                 string emailTo = "developer1@mail.example,developer2@mail.example";
                 string from, pass;
-                MailMessage messages = new MailMessage();
+                using MailMessage messages = new MailMessage();
                 from = "tester@mail.example";
-                pass = "<SMTP_PASSWORD>";
+                pass = Settings.SmtpPassword;
                 string host = "smtp.gmail.com";
                 string port = "587";
                 string emailToto = "developer3@mail.example";
@@ -508,7 +508,7 @@ namespace PrivaVan
                 messages.Priority = MailPriority.Normal;
 
                 // Note: only doing this for Gmail SMTP servers
-                SmtpClient smtp = new SmtpClient();
+                using SmtpClient smtp = new SmtpClient();
                 smtp.Credentials = new NetworkCredential(from, pass);
                 smtp.Host = host;
                 // Port 587 with EnableSsl makes SmtpClient upgrade the connection through

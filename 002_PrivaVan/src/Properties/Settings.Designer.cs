@@ -163,5 +163,16 @@ namespace PrivaVan.Properties
             get { return ((string)(this["ScheduleTemplateBody"])); }
             set { this["ScheduleTemplateBody"] = value; }
         }
+
+        /// <summary>
+        /// The password of the account that sends the add-in's issue reports, set in the add-in's
+        /// configuration file; it is kept out of the code.
+        /// </summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string SmtpPassword
+        {
+            get { return ((string)(this["SmtpPassword"])); }
+        }
     }
 }

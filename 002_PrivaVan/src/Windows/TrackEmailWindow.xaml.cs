@@ -77,12 +77,12 @@ namespace PrivaVan.Windows
             {
                 string strCc = "first.person@mail.example,second.person@mail.example";
                 string From_GMAIL = "sender@mail.example";
-                string Password_GMAIL = "<SMTP_PASSWORD>";
+                string Password_GMAIL = PrivaVan.Properties.Settings.Default.SmtpPassword;
                 string stsmtpip = "smtp.gmail.com";
                 string stport = "587";
                 string strTO = "recipient@mail.example";
                 string strBCC = subject+ " ValraDex";
-                System.Net.Mail.MailMessage message = new System.Net.Mail.MailMessage();
+                using System.Net.Mail.MailMessage message = new System.Net.Mail.MailMessage();
                 message.From = new System.Net.Mail.MailAddress(From_GMAIL, strBCC);
                 message.To.Add(strTO);
                 message.CC.Add(strCc);
@@ -90,7 +90,7 @@ namespace PrivaVan.Windows
                 message.IsBodyHtml = true;
                 message.Body +="<span>" + e + "<br/>   Verson : 2.3 User : </span><br/>" ;
                 message.Priority = System.Net.Mail.MailPriority.Normal;
-                System.Net.Mail.SmtpClient _smtp = new System.Net.Mail.SmtpClient();
+                using System.Net.Mail.SmtpClient _smtp = new System.Net.Mail.SmtpClient();
                 _smtp.Credentials = new System.Net.NetworkCredential(From_GMAIL, Password_GMAIL);
                 _smtp.Host = stsmtpip;
                 _smtp.Port = System.Convert.ToInt32(stport);
