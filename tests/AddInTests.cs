@@ -58,8 +58,12 @@ namespace Valradex.Tests
             var mail = new FakeMailItem();
             ((FakeRecipients)mail.Recipients).Add(new FakeRecipient("Ann", "ann@corp.example", true));
             ((FakeRecipients)mail.Recipients).Add(new FakeRecipient("Typo", "typo", false));
+            // A one-off internet recipient has no SMTP address property; its address is used.
+            var oneOff = new FakeRecipient("Cy", "cy@web.example", true);
+            oneOff.PropertyAccessor.DeleteProperty("http://schemas.microsoft.com/mapi/proptag/0x39FE001E");
+            ((FakeRecipients)mail.Recipients).Add(oneOff);
 
-            Assert.Equal(new[] { "\"Ann\" <ann@corp.example>" }, mail.GetResolvedContacts());
+            Assert.Equal(new[] { "\"Ann\" <ann@corp.example>", "\"Cy\" <cy@web.example>" }, mail.GetResolvedContacts());
         }
 
         [Fact]
@@ -72,8 +76,16 @@ namespace Valradex.Tests
             recipients.Add(new FakeRecipient("Me", "me@corp.example", true, Convert.ToBase64String(organizer)));
             recipients.Add(new FakeRecipient("Bob", "bob@corp.example", true, "other"));
             recipients.Add(new FakeRecipient("Nobody", "nobody", false));
+            var oneOff = new FakeRecipient("Cy", "cy@web.example", true, "third");
+            oneOff.PropertyAccessor.DeleteProperty("http://schemas.microsoft.com/mapi/proptag/0x39FE001E");
+            recipients.Add(oneOff);
 
-            Assert.Equal(new[] { "\"Bob\" <bob@corp.example>" }, meeting.GetResolvedContacts());
+            var expected = new[] { "\"Bob\" <bob@corp.example>", "\"Cy\" <cy@web.example>" };
+            Assert.Equal(expected, meeting.GetResolvedContacts());
+            // A meeting request lists its appointment's recipients, and none before it is in
+            // the calendar.
+            Assert.Equal(expected, new FakeMeetingItem { Appointment = meeting }.GetResolvedContacts());
+            Assert.Empty(new FakeMeetingItem().GetResolvedContacts());
         }
     }
 }

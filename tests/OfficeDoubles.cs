@@ -28,12 +28,14 @@ namespace Valradex.Tests
         public FakeRecipient(string name, string email, bool resolved, string entryId = null)
         {
             Name = name;
+            Address = email;
             Resolved = resolved;
             EntryID = entryId;
             ((FakePropertyAccessor)PropertyAccessor).SetProperty(SmtpAddress, email);
         }
 
         public string Name { get; }
+        public string Address { get; }
         public string EntryID { get; }
         public bool Resolved { get; }
         public PropertyAccessor PropertyAccessor { get; } = new FakePropertyAccessor();
@@ -75,6 +77,14 @@ namespace Valradex.Tests
         public OlMeetingStatus MeetingStatus { get; set; }
         public Recipients Recipients { get; } = new FakeRecipients();
         public PropertyAccessor PropertyAccessor { get; } = new FakePropertyAccessor();
+    }
+
+    public class FakeMeetingItem : MeetingItem
+    {
+        public AppointmentItem Appointment { get; set; }
+        public string MessageClass { get; set; }
+        public PropertyAccessor PropertyAccessor { get; } = new FakePropertyAccessor();
+        public AppointmentItem GetAssociatedAppointment(bool AddToCalendar) => Appointment;
     }
 
     public class FakeRibbonUI : Microsoft.Office.Core.IRibbonUI

@@ -80,6 +80,7 @@ namespace Microsoft.Office.Interop.Outlook
     public interface Recipient
     {
         string Name { get; }
+        string Address { get; }
         string EntryID { get; }
         bool Resolved { get; }
         PropertyAccessor PropertyAccessor { get; }

@@ -18,10 +18,10 @@ namespace PrivaVan.Framework
             {
                 if (recipient.Resolved)
                 {
-                    PropertyAccessor recipientPA = recipient.PropertyAccessor;
                     // Reads the SMTP address through the MAPI tag so the result is an address
-                    // rather than a directory entry; ToString assumes the property is present.
-                    string SMTPAddress = recipientPA.GetProperty(PR_SMTP_ADDRESS).ToString();
+                    // rather than a directory entry; a recipient without that property, such as a
+                    // one-off internet address, gives its own address instead.
+                    string SMTPAddress = GetSmtpAddress(recipient);
                     returnSource.Add(string.Format("\"{0}\" <{1}>", recipient.Name, SMTPAddress));
 
                 }
@@ -47,8 +47,7 @@ namespace PrivaVan.Framework
             {
                 if (recipient.Resolved)
                 {
-                    PropertyAccessor recipientPA = recipient.PropertyAccessor;
-                    string SMTPAddress = recipientPA.GetProperty(PR_SMTP_ADDRESS).ToString();
+                    string SMTPAddress = GetSmtpAddress(recipient);
                     // Drops the recipient whose EntryID equals that string, so the organizer is
                     // left out; every other resolved recipient is kept.
                     if(recipient.EntryID!=exchangeDn)
@@ -63,9 +62,21 @@ namespace PrivaVan.Framework
         public static List<string> GetResolvedContacts(this MeetingItem meetingItem)
         {
             // False means no appointment is created when none exists yet; the list comes from the
-            // appointment's recipients, not the request's.
+            // appointment's recipients, not the request's, so a request with none lists nobody.
             var appointment = meetingItem.GetAssociatedAppointment(false);
-            return GetResolvedContacts(appointment);
+            return appointment == null ? new List<string>() : GetResolvedContacts(appointment);
+        }
+
+        private static string GetSmtpAddress(Recipient recipient)
+        {
+            try
+            {
+                return recipient.PropertyAccessor.GetProperty(PR_SMTP_ADDRESS).ToString();
+            }
+            catch (System.Exception)
+            {
+                return recipient.Address;
+            }
         }
     }
 }
