@@ -49,8 +49,9 @@ namespace PrivaVan.Framework
         public IHubProxy Proxy { get; set; }
 
         /// <summary>
-        /// Nothing happens when no URL is configured. Because the method is async void, a failure
-        /// from Start cannot be awaited by the caller.
+        /// Nothing happens when no URL is configured. A hub that can't be reached leaves the
+        /// connection disconnected; its state change reports that, so the failure from Start is
+        /// not thrown on.
         /// </summary>
         public async void Connect()
         {
@@ -81,7 +82,13 @@ namespace PrivaVan.Framework
                 // arrive during startup have no handler.
                 Proxy.On<NotificationMessage>("Notification", Notification);
 
-                await Connection.Start();
+                try
+                {
+                    await Connection.Start();
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 
@@ -111,9 +118,9 @@ namespace PrivaVan.Framework
 
         public void Disconnect()
         {
-            // Stop waits up to 10 seconds. Nothing is done when not connected, which also covers a
-            // Connection that is still null.
-            if (IsConnected)
+            // Stop waits up to 10 seconds. It also ends a connection that is still starting or
+            // reconnecting; nothing is done before the first Connect.
+            if (Connection != null)
                 Connection.Stop(TimeSpan.FromSeconds(10));
         }
 
