@@ -327,6 +327,7 @@ namespace PrivaVan
             {
                 ((System.Net.HttpWebRequest)request).Accept = "application/json";
                 request.Method = "POST";
+                request.ContentType = "application/x-www-form-urlencoded";
 
                 var app = Valradex.Enterprise.Framework.Container<IAppState>.Resolve();
 
@@ -342,9 +343,8 @@ namespace PrivaVan
 
                 using (var requestStream = request.GetRequestStream())
                 {
-                    // The form body is joined without URL encoding. Any value containing '&', '='
-                    // or '+' would split or change a field.
-                    var bytes = System.Text.Encoding.UTF8.GetBytes(string.Join("&", data.Select((x) => $"{x.Key}={x.Value}")));
+                    // Each value is URL encoded, so one containing '&', '=' or '+' stays one field.
+                    var bytes = System.Text.Encoding.UTF8.GetBytes(string.Join("&", data.Select((x) => $"{x.Key}={System.Web.HttpUtility.UrlEncode(x.Value)}")));
                     requestStream.Write(bytes, 0, bytes.Length);
                 }
             }, (result, json) =>
@@ -365,6 +365,7 @@ namespace PrivaVan
             {
                 ((System.Net.HttpWebRequest)request).Accept = "application/json";
                 request.Method = "POST";
+                request.ContentType = "application/x-www-form-urlencoded";
 
                 var app = Valradex.Enterprise.Framework.Container<IAppState>.Resolve();
 
@@ -376,7 +377,7 @@ namespace PrivaVan
 
                 using (var requestStream = request.GetRequestStream())
                 {
-                    var bytes = System.Text.Encoding.UTF8.GetBytes(string.Join("&", data.Select((x) => $"{x.Key}={x.Value}")));
+                    var bytes = System.Text.Encoding.UTF8.GetBytes(string.Join("&", data.Select((x) => $"{x.Key}={System.Web.HttpUtility.UrlEncode(x.Value)}")));
                     requestStream.Write(bytes, 0, bytes.Length);
                 }
             }, (result, json) =>

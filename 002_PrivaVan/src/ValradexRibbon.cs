@@ -240,9 +240,17 @@ namespace PrivaVan
             request.AddHeader("expiry", expirevalue);
 
             IRestResponse response = bootClient.Execute(request);
-            // Content is parsed before the status check, so a response that is not JSON throws
-            // here on both success and error.
-            JObject joResponse = JObject.Parse(response.Content);
+            // Content is parsed before the status check; a response that is not JSON, or none at
+            // all, leaves the file buttons disabled.
+            JObject joResponse;
+            try
+            {
+                joResponse = JObject.Parse(response.Content);
+            }
+            catch (JsonReaderException)
+            {
+                return false;
+            }
 
             HttpStatusCode Statuscode = response.StatusCode;
 
@@ -269,8 +277,8 @@ namespace PrivaVan
                 {
                     JToken Obj = joResponse["errors"];
                     // Only the first error entry is shown; a reply with neither "success" nor
-                    // "errors" would throw on the null token.
-                    String value1 = Obj.First.ToString();
+                    // "errors" shows the status text.
+                    String value1 = Obj?.First?.ToString() ?? response.StatusDescription;
                     // This exact server text is treated as an expired session and logs the user
                     // out before the message box shows.
                     if (value1 == "You need to sign in or sign up before continuing.")
@@ -290,7 +298,7 @@ namespace PrivaVan
             else
             {
                 JToken Obj = joResponse["errors"];
-                String value1 = Obj.First.ToString();
+                String value1 = Obj?.First?.ToString() ?? response.StatusDescription;
                 if (value1 == "You need to sign in or sign up before continuing.")
                 {
 
@@ -467,8 +475,9 @@ namespace PrivaVan
 
                 _composeRibbon.Invalidate();
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                MessageBox.Show(ex.Message, "Unable to change tracking", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
        
         }
@@ -631,8 +640,8 @@ namespace PrivaVan
                 var w = Globals.ThisAddIn.InspectorWrappers[k];
                 var pane = w.CustomTaskPane;
                 pane.Visible = pressed;
-                // Adds another handler on every click, so repeated clicks stack up duplicate
-                // invalidations.
+                // Adding a handler drops the one added before (see InspectorWrapper), so repeated
+                // clicks keep a single invalidation.
                 w.VisibilityChanged += (o, args) => 
                 {
                     _composeRibbon.InvalidateControl("PaneToggleButton");

@@ -157,9 +157,18 @@ namespace PrivaVan.Framework
             colleaguerequest.AddHeader("expiry", App.Current.Resources["expiry"].ToString());
 
             IRestResponse colleagueresponse = colleagueclient.Execute(colleaguerequest);
-            // The body is parsed before the status check, so a non-JSON reply throws here whatever
-            // the status code.
-            var colleaguecontent = Newtonsoft.Json.Linq.JObject.Parse(colleagueresponse.Content);
+            // The body is parsed before the status check; a reply that is not JSON, or none at
+            // all, is reported and ends the registration.
+            JObject colleaguecontent;
+            try
+            {
+                colleaguecontent = Newtonsoft.Json.Linq.JObject.Parse(colleagueresponse.Content);
+            }
+            catch (JsonReaderException)
+            {
+                MessageBox.Show(colleagueresponse.ErrorMessage ?? colleagueresponse.StatusDescription, "Unable to initialize Valradex plugin", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
             if (colleagueresponse.StatusCode == System.Net.HttpStatusCode.OK)
             {
                 var success = colleaguecontent["success"].ToString();
@@ -196,10 +205,10 @@ namespace PrivaVan.Framework
             }
             else
             {
-                // On a non-OK status the first entry of "errors" is shown; the sign-in text is
-                // matched exactly and also ends the local session.
+                // On a non-OK status the first entry of "errors", or else the status text, is shown;
+                // the sign-in text is matched exactly and also ends the local session.
                 var errormassage_jasonarray = colleaguecontent["errors"];
-                var errormassage = errormassage_jasonarray.First.ToString();
+                var errormassage = errormassage_jasonarray?.First?.ToString() ?? colleagueresponse.StatusDescription;
                 if (errormassage == "You need to sign in or sign up before continuing.")
                 {
 
@@ -348,7 +357,7 @@ namespace PrivaVan.Framework
                 sb.Append(@"");
             }
             sb.Append(@"<br />");
-            sb.AppendFormat(@"<a href=""{0}/{2}"" >{1}</a>", fileUrl, displayText, key);
+            sb.AppendFormat(@"<a href=""{0}/{2}"" >{1}</a>", fileUrl, WebUtility.HtmlEncode(displayText), key);
             sb.Append(@"");
             sb.Append(@"");
 
