@@ -68,8 +68,8 @@ namespace PrivaVan.Controls
             Api<JoinedApiResponse>.PerformApiGetRequest(endpoint,
                 (result, json) =>
                 {
-                    // The callback may run off the UI thread, and IsLoading is a dependency
-                    // property, so setting it there needs the dispatcher's thread.
+                    // The load runs on a pool thread, but Api hands this callback to the
+                    // dispatcher, so IsLoading and the lists are set on the UI thread.
                     IsLoading = false;
 
                     var root = JObject.Parse(json);

@@ -58,9 +58,8 @@ namespace PrivaVan.Windows
 
             var temp = new List<string>();
 
-            // \w* can match nothing, so a link ending right after the pitch segment adds an empty
-            // key.
-            var reg = new Regex(@"\/p\/" + pitch + @"\/(\w*)", RegexOptions.Compiled);
+            // A link ending right after the pitch segment has no key and adds nothing.
+            var reg = new Regex(@"\/p\/" + pitch + @"\/(\w+)", RegexOptions.Compiled);
 
             foreach (Match match in reg.Matches(body))
             {
@@ -139,9 +138,8 @@ namespace PrivaVan.Windows
         }
         /// <summary>
         /// Posts the email to the conversations endpoint and, on success, stores the conversation
-        /// key, tracking link and one Addressed entry per recipient. Every exception, including
-        /// network failures and unparsable responses, is swallowed, so a failed call leaves those
-        /// properties unset.
+        /// key, tracking link and one Addressed entry per recipient. Any exception, such as a
+        /// network failure or an unparsable response, is shown and leaves those properties unset.
         /// </summary>
         private void perfromTrackPAyloadagain(string pitch , string template, bool alert, bool salesforceLogging, ArrayList contacts, List<string> documentsss)
         {
@@ -150,22 +148,22 @@ namespace PrivaVan.Windows
                 var ApiUrl = Api<JoinedApiResponse>.ApiUrl.ToString();
                 var controller = "/conversations.json";
                 var track_url = ApiUrl + controller;
-                // Recipient fields are split on ';' with no trimming, so "a@x; b@y" gives " b@y"
-                // with a leading space, and a trailing ';' adds an empty entry.
+                // Recipient fields are split on ';' and trimmed, so "a@x; b@y;" gives "a@x" and
+                // "b@y".
                 var to = new List<string>();
                 if(To != null && To != "")
                 {
-                    to = To.Split(';').ToList();
+                    to = To.Split(';').Select(a => a.Trim()).Where(a => a != "").ToList();
                 }
                 var cc = new List<string>();
                 if (Cc != null && Cc != "")
                 {
-                    cc = Cc.Split(';').ToList();
+                    cc = Cc.Split(';').Select(a => a.Trim()).Where(a => a != "").ToList();
                 }
                 var bcc = new List<string>();
                 if (Bcc != null && Bcc != "")
                 {
-                    bcc = Bcc.Split(';').ToList();
+                    bcc = Bcc.Split(';').Select(a => a.Trim()).Where(a => a != "").ToList();
                 }
                 using (var client = new HttpClient())
                 {
@@ -177,12 +175,16 @@ namespace PrivaVan.Windows
                         subject = Subject,
                         body = Body,
                         check_replies = true,
-                        flavor = "outlook"
+                        flavor = "outlook",
+                        template = template,
+                        alert = alert,
+                        salesforce_logging = salesforceLogging,
+                        contacts = contacts
                     };
                     var postBody = JsonConvert.SerializeObject(payload);
                     var httpContent = new StringContent(postBody.ToString(), Encoding.UTF8, "application/json");
                     // These session headers come from application resources; if any key is
-                    // missing, ToString throws and the catch below ends the call silently.
+                    // missing, ToString throws and the catch below ends the call.
                     client.DefaultRequestHeaders.Add("access-token", Application.Current.Resources["Token"].ToString());
                     client.DefaultRequestHeaders.Add("client", Application.Current.Resources["clint"].ToString());
                     client.DefaultRequestHeaders.Add("uid", Application.Current.Resources["uid"].ToString());
@@ -195,7 +197,7 @@ namespace PrivaVan.Windows
 
                     string s = content.Result;
                     // The body is parsed before the status is checked, so an error response that
-                    // is not JSON goes straight to the catch, and no message is shown.
+                    // is not JSON goes straight to the catch.
                     JObject jsonResponse = JObject.Parse(s);
                     if (response.Result.StatusCode == HttpStatusCode.OK)
                     {
@@ -251,7 +253,7 @@ namespace PrivaVan.Windows
                             else
                             {
                                 // Only the first error is shown; First throws if "errors" is
-                                // missing or empty, and the catch then hides it.
+                                // missing or empty, and the catch then shows that.
                                 var stringJArray = jsonResponse["errors"];
                                 var mm = stringJArray.First().ToString();
                                 // This exact server text marks an expired session, so the user is
@@ -291,8 +293,8 @@ namespace PrivaVan.Windows
                     }
                     else
                     {
-                        // For a status other than OK, only the session-expiry message is acted on;
-                        // any other error gives no feedback.
+                        // For a status other than OK, the session-expiry message also logs out;
+                        // any other error is shown.
                         var stringJArray = jsonResponse["errors"];
                         var mm = stringJArray.First().ToString();
                         if (mm == "You need to sign in or sign up before continuing.")
@@ -301,11 +303,16 @@ namespace PrivaVan.Windows
 
                             System.Windows.MessageBox.Show(mm, "Session Expire", MessageBoxButton.OK, MessageBoxImage.Warning);
                         }
+                        else
+                        {
+                            MessageBox.Show(mm, "Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        }
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "Unable to save email in Valradex", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
         }
 
@@ -345,14 +352,20 @@ namespace PrivaVan.Windows
                     client.DefaultRequestHeaders.Add("uid", Application.Current.Resources["uid"].ToString());
                     client.DefaultRequestHeaders.Add("token-type", Application.Current.Resources["tokentype"].ToString());
                     client.DefaultRequestHeaders.Add("expiry", Application.Current.Resources["expiry"].ToString());
-                    var response1 = client.PostAsync(track_url1, httpContent);
-                    Task<string> content1 = response1.Result.Content.ReadAsStringAsync();
-                    string s1 = content1.Result;
-                    // This parse happens before the status check, and nothing here catches its
-                    // exception. A response that is not JSON escapes this method, which skips the
-                    // tracking call and leaves the window open.
-                    JObject jsonResponse1 = JObject.Parse(s1);
-                    if (response1.Result.StatusCode == HttpStatusCode.OK)
+                    // No reply, or one that is not JSON, counts as a failed file link call.
+                    Task<HttpResponseMessage> response1 = null;
+                    try
+                    {
+                        response1 = client.PostAsync(track_url1, httpContent);
+                        Task<string> content1 = response1.Result.Content.ReadAsStringAsync();
+                        string s1 = content1.Result;
+                        JObject jsonResponse1 = JObject.Parse(s1);
+                    }
+                    catch (Exception)
+                    {
+                        response1 = null;
+                    }
+                    if (response1 != null && response1.Result.StatusCode == HttpStatusCode.OK)
                     {
                         Conversation = Conversation;
                         Schedule = Schedule;
