@@ -208,7 +208,7 @@ namespace Valradex.Enterprise.UI.Windows
 				string ex = e.Message.ToString();
 				// A 401 is recognised by the reply's status, whatever the language of the message;
 				// any other failure takes the generic branch.
-				if ((e as WebException)?.Response is HttpWebResponse reply && reply.StatusCode == HttpStatusCode.Unauthorized)
+				if (((e as WebException)?.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.Unauthorized)
 				{
 					// The window closes before Auth_Error is raised, so subscribers get the event
 					// after the picker is gone.
@@ -287,7 +287,7 @@ namespace Valradex.Enterprise.UI.Windows
 					OnPropertyChanged("IsLoading");
 				// On a 401 the template sent out has the error text in every field; subscribers
 				// can only tell it apart from a real template by that text.
-				if ((e as WebException)?.Response is HttpWebResponse reply && reply.StatusCode == HttpStatusCode.Unauthorized)
+				if (((e as WebException)?.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.Unauthorized)
 				{
 					MessageTemplate templateapimodel = new MessageTemplate();
 					templateapimodel.Body = "The remote server returned an error: (401) Unauthorized.";
