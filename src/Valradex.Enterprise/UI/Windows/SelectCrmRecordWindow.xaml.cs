@@ -22,7 +22,7 @@ namespace Valradex.Enterprise.UI.Windows
 	/// </summary>
 	public partial class SelectCrmRecordWindow : INotifyPropertyChanged
 	{
-		private readonly Flipper _flipper;
+		private readonly Debouncer _debouncer;
 		private CrmScopes _scope;
 
 		public event EventHandler<Framework.EventArgs<CrmObject>> CrmObjectSelected;
@@ -40,7 +40,7 @@ namespace Valradex.Enterprise.UI.Windows
 		{
 			InitializeComponent();
 
-			_flipper = new Flipper(TimeSpan.FromMilliseconds(700), PerformSearch);
+			_debouncer = new Debouncer(TimeSpan.FromMilliseconds(700), PerformSearch);
 			_scope = CrmScopes.Account;
 			Results = new ObservableCollection<CrmObject>();
 			DataContext = this;
@@ -139,7 +139,7 @@ namespace Valradex.Enterprise.UI.Windows
 
 		private void SearchTextBox_TextChanged(object sender, TextChangedEventArgs e)
 		{
-			_flipper.Delay();
+			_debouncer.Delay();
 		}
 
 		private void ListItem_DoubleClicked(object sender, MouseButtonEventArgs e)

@@ -26,7 +26,7 @@ namespace Valradex.Enterprise.UI.Windows
         public event EventHandler<Framework.EventArgs<string>> Auth_Error;
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private readonly Flipper _flipper;
+        private readonly Debouncer _debouncer;
         private DocumentScopes _scope = DocumentScopes.User;
         private Folder _folder;
 
@@ -42,7 +42,7 @@ namespace Valradex.Enterprise.UI.Windows
         public SelectFileWindow()
         {
             InitializeComponent();
-            _flipper = new Flipper(TimeSpan.FromMilliseconds(700), PerformSearch);
+            _debouncer = new Debouncer(TimeSpan.FromMilliseconds(700), PerformSearch);
             Results = new ObservableCollection<object>();
             DataContext = this;
         }
@@ -138,7 +138,7 @@ namespace Valradex.Enterprise.UI.Windows
 
         private void SearchTextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            _flipper.Delay();
+            _debouncer.Delay();
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace Valradex.Enterprise.UI.Windows
 	{
 		public event EventHandler<Framework.EventArgs<MessageTemplate>> MessageTemplateSelected;
 	    
-	    private readonly Flipper _flipper;
+	    private readonly Debouncer _debouncer;
 		private MessageTemplateScopes _scope = MessageTemplateScopes.User;
 		private Folder _folder;
 		public bool Flatten { get; set; }
@@ -51,7 +51,7 @@ namespace Valradex.Enterprise.UI.Windows
 			InitializeComponent();
 			// Typing in the search box only restarts this 700 ms delay, so a burst of keystrokes
 			// ends in one PerformSearch rather than one per key.
-			_flipper = new Flipper(TimeSpan.FromMilliseconds(700), PerformSearch);
+			_debouncer = new Debouncer(TimeSpan.FromMilliseconds(700), PerformSearch);
 			_scope = MessageTemplateScopes.User;
 			Flatten = true;
 			Results = new ObservableCollection<object>();
@@ -328,7 +328,7 @@ namespace Valradex.Enterprise.UI.Windows
 
 		private void SearchTextBox_TextChanged(object sender, TextChangedEventArgs e)
 		{
-			_flipper.Delay();
+			_debouncer.Delay();
 		}
 
 		/// <summary>

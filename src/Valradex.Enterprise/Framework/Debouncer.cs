@@ -7,11 +7,11 @@ namespace Valradex.Enterprise.Framework
     /// Runs an action on the dispatcher once a delay has passed since the last call to Delay; each
     /// call starts the delay again.
     /// </summary>
-    public class Flipper
+    public class Debouncer
     {
         private readonly DispatcherTimer _timer;
 
-        public Flipper(TimeSpan delay, Action action)
+        public Debouncer(TimeSpan delay, Action action)
         {
             _timer = new DispatcherTimer { Interval = delay };
             _timer.Tick += (sender, e) =>
