@@ -35,7 +35,7 @@ namespace Valradex.Enterprise.UI.Views
         /// <summary>
         /// Moves focus to the e-mail box each time the control is shown.
         /// </summary>
-        private void SelectControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        private void LoginControl_OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             if (Visibility == Visibility.Visible)
                 EmailTextBox.RealFocus();

@@ -137,18 +137,17 @@ namespace Valradex.Enterprise.UI.Windows
 			{
 				api = "shared";
 			}
-			// At the root key1 stays null and the folder has no value, e.g.
+			// At the root folderKey stays null and the folder has no value, e.g.
 			// "/templates.json?scope=shared&folder=&q=".
-			string key1 = null;
+			string folderKey = null;
 			if(_folder!=null)
-			key1 = _folder.Key;
+			folderKey = _folder.Key;
 
 			try
 			{
 				var appState = Container<IAppState>.Resolve();
-				var urlhelpers = "/templates.json?scope=" + api + "&folder=" + key1 + "&q=" + HttpUtility.UrlEncode(SearchTextBox.Text);
-				string api1 = Api<JoinedApiResponse>.ApiUrl.ToString();
-				var url = api1 + urlhelpers;
+				var urlhelpers = "/templates.json?scope=" + api + "&folder=" + folderKey + "&q=" + HttpUtility.UrlEncode(SearchTextBox.Text);
+				var url = Api<JoinedApiResponse>.ApiUrl + urlhelpers;
 				var request = WebRequest.Create(url) as HttpWebRequest;
 				if (request != null)
 				{
@@ -175,23 +174,23 @@ namespace Valradex.Enterprise.UI.Windows
 							// Folders are added before templates, so they always list first.
 							foreach (JToken token in ojObject["folders"])
 							{
-								foldermodel response1 = JsonConvert.DeserializeObject<foldermodel>(token.ToString());
-								Folder f1 = new Folder();
-								f1.Name=response1.name;
-								f1.Key = response1.key;
-								f1.Children = response1.items_count;
-								Results.Add(f1);
+								foldermodel folderModel = JsonConvert.DeserializeObject<foldermodel>(token.ToString());
+								Folder folder = new Folder();
+								folder.Name=folderModel.name;
+								folder.Key = folderModel.key;
+								folder.Children = folderModel.items_count;
+								Results.Add(folder);
 
 							}
 
 							foreach (JToken token in ojObject["templates"])
 							{
-								TemplateResponseViewModel gh = JsonConvert.DeserializeObject<TemplateResponseViewModel>(token.ToString());
-								MessageTemplate TemplateApiModel = new MessageTemplate();
-								TemplateApiModel.Key = gh.key;
-								TemplateApiModel.Title = gh.name;
-								TemplateApiModel.Subject = gh.subject;
-								Results.Add(TemplateApiModel);
+								TemplateResponseViewModel templateModel = JsonConvert.DeserializeObject<TemplateResponseViewModel>(token.ToString());
+								MessageTemplate messageTemplate = new MessageTemplate();
+								messageTemplate.Key = templateModel.key;
+								messageTemplate.Title = templateModel.name;
+								messageTemplate.Subject = templateModel.subject;
+								Results.Add(messageTemplate);
 							}
 							// HasResults is computed from Results, and collection changes do not
 							// notify it, so it is raised here by hand.
@@ -262,13 +261,13 @@ namespace Valradex.Enterprise.UI.Windows
 							OnPropertyChanged("IsLoading");
 							// The template title is filled from the subject, so Title and Subject
 							// are always equal here.
-							var reponse = new JavaScriptSerializer().Deserialize<MessagetempViewmodel>(result);
+							var response = new JavaScriptSerializer().Deserialize<MessagetempViewmodel>(result);
 							MessageTemplate temp = new MessageTemplate();
-							temp.Body = reponse.template.body;
-							temp.Title = reponse.template.subject;
-							temp.Key = reponse.template.key;
-							temp.Type = reponse.template.type;
-							temp.Subject = reponse.template.subject;
+							temp.Body = response.template.body;
+							temp.Title = response.template.subject;
+							temp.Key = response.template.key;
+							temp.Type = response.template.type;
+							temp.Subject = response.template.subject;
 							// The event is raised before Close, so handlers run while the window
 							// is still open.
 							OnMessageTemplateSelected(temp);

@@ -69,13 +69,13 @@ namespace Valradex.Enterprise.UI.Windows
 			file.VerifyingFilename = false;
 			// POSTfile answers with a code. "0" means the name already exists, "1" means success
 			// and "3" means an auth error. Any other value leaves the row unchanged.
-			string Apitretuen = file.POSTfile(file, folder);
-			if (Apitretuen == "0")
+			string result = file.POSTfile(file, folder);
+			if (result == "0")
 			{
-				var fileExsits = new FileExistsWindow { UploadFile = file };
-				if (fileExsits.ShowDialog() == true)
+				var fileExistsWindow = new FileExistsWindow { UploadFile = file };
+				if (fileExistsWindow.ShowDialog() == true)
 				{
-					if (fileExsits.IsOverwrite)
+					if (fileExistsWindow.IsOverwrite)
 					{
 						// Overwrite posts again with an empty folder. The other choice goes
 						// through VerifyFilenameAsync, which makes the same call.
@@ -93,7 +93,7 @@ namespace Valradex.Enterprise.UI.Windows
 				}
 			}
 
-			if (Apitretuen == "1")
+			if (result == "1")
 			{
 				// On success the file is set to 100 percent and checked, so Insert picks it up
 				// without any further step.
@@ -103,7 +103,7 @@ namespace Valradex.Enterprise.UI.Windows
 				
 				file.VerifyingFilename = false;
 			}
-			if (Apitretuen == "3")
+			if (result == "3")
 			{
 				OnAuth_Error("You need to sign in or sign up before continuing.");
 			}
