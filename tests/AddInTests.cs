@@ -22,7 +22,7 @@ namespace Valradex.Tests
             int loaded = 0, authenticated = 0, loggedOut = 0;
             state.StateLoaded += (o, e) => loaded++;
             state.Authenticated += (o, e) => authenticated++;
-            state.LogoutOut += (o, e) => loggedOut++;
+            state.LoggedOut += (o, e) => loggedOut++;
 
             // What AuthWindow does when a sign-in succeeds.
             settings.Token = Crypto.EncryptStringAES("tok-1", Crypto.Seed);

@@ -89,13 +89,13 @@ namespace PrivaVan
                     break;
 
                 case "conversation_message_opened":
-                    var conversation2 = JsonConvert.DeserializeObject<Conversation>(data.Payload["conversation"].ToString());
+                    var openedConversation = JsonConvert.DeserializeObject<Conversation>(data.Payload["conversation"].ToString());
 
                     _notificationsWindow.AddNotification(new Notification
                     {
                         Title = "E-mail opened",
-                        Message = $"Your e-mail <{conversation2.Subject}> was just opened.",
-                        Conversation = conversation2
+                        Message = $"Your e-mail <{openedConversation.Subject}> was just opened.",
+                        Conversation = openedConversation
                     });
                     break;
             }
@@ -176,7 +176,7 @@ namespace PrivaVan
                 // If the dialogs are cancelled, nothing is sent at all.
                 cancel = true;
 
-                PeformPreflightForMailItem((MailItem)item);
+                PerformPreflightForMailItem((MailItem)item);
             }
             else if (item is MeetingItem)
             {
@@ -198,7 +198,7 @@ namespace PrivaVan
                             return;
                         }
 
-                        PeformPreflightForMeetingItem(appointmentItem);
+                        PerformPreflightForMeetingItem(appointmentItem);
                     }
                     else
                     {
@@ -222,7 +222,7 @@ namespace PrivaVan
             }
         }
 
-        private void PeformPreflightForMailItem(MailItem item)
+        private void PerformPreflightForMailItem(MailItem item)
         {
             // Without Salesforce logging, the preflight dialog is skipped and the result stays
             // Skip. Tracking still continues.
@@ -268,7 +268,7 @@ namespace PrivaVan
             Marshal.ReleaseComObject(item);
         }
 
-        private void PeformPreflightForMeetingItem(AppointmentItem appointment)
+        private void PerformPreflightForMeetingItem(AppointmentItem appointment)
         {
             var result = PreflightWindow.PreflightResult.Skip;
 

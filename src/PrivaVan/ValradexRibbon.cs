@@ -47,7 +47,7 @@ namespace PrivaVan
         {
             // subscribe to any events we need
             AppState.Authenticated += AppState_Authenticated;
-            AppState.LogoutOut += AppState_LogoutOut;
+            AppState.LoggedOut += AppState_LoggedOut;
             AppState.StateLoaded += AppState_StateLoaded;
         }
 
@@ -66,7 +66,7 @@ namespace PrivaVan
             _composeRibbon.Invalidate();
         }
 
-        void AppState_LogoutOut(object sender, EventArgs e)
+        void AppState_LoggedOut(object sender, EventArgs e)
         {
             _composeRibbon.Invalidate();
         }
@@ -136,11 +136,11 @@ namespace PrivaVan
 
             // Only inspectors registered in InspectorWrappers own a task pane; any other inspector
             // reports the pane as hidden.
-            var k = AppState.ActiveInspector();
-            if (Globals.ThisAddIn.InspectorWrappers.ContainsKey(k))
+            var inspector = AppState.ActiveInspector();
+            if (Globals.ThisAddIn.InspectorWrappers.ContainsKey(inspector))
             {
-                var w = Globals.ThisAddIn.InspectorWrappers[k];
-                var pane = w.CustomTaskPane;
+                var wrapper = Globals.ThisAddIn.InspectorWrappers[inspector];
+                var pane = wrapper.CustomTaskPane;
 
                 return pane.Visible
                             ? Properties.Resources.Icon_40
@@ -151,11 +151,11 @@ namespace PrivaVan
 
         public bool GetPaneButtonPressed(IRibbonControl sender)
         {
-            var k = AppState.ActiveInspector();
-            if (Globals.ThisAddIn.InspectorWrappers.ContainsKey(k))
+            var inspector = AppState.ActiveInspector();
+            if (Globals.ThisAddIn.InspectorWrappers.ContainsKey(inspector))
             {
-                var w = Globals.ThisAddIn.InspectorWrappers[k];
-                var pane = w.CustomTaskPane;
+                var wrapper = Globals.ThisAddIn.InspectorWrappers[inspector];
+                var pane = wrapper.CustomTaskPane;
                 return pane.Visible;
             }
             return false;
@@ -264,8 +264,7 @@ namespace PrivaVan
                     // capital first letter.
                     if (status == "True")
                     {
-                        bootjasonmodel model = new bootjasonmodel();
-                        model = JsonConvert.DeserializeObject<bootjasonmodel>(joResponse["boot"].ToString());
+                        var model = JsonConvert.DeserializeObject<bootjsonmodel>(joResponse["boot"].ToString());
                         return model.engage_enabled;
 
                     }
@@ -275,40 +274,40 @@ namespace PrivaVan
                 else
 
                 {
-                    JToken Obj = joResponse["errors"];
+                    JToken errors = joResponse["errors"];
                     // Only the first error entry is shown; a reply with neither "success" nor
                     // "errors" shows the status text.
-                    String value1 = Obj?.First?.ToString() ?? response.StatusDescription;
+                    String error = errors?.First?.ToString() ?? response.StatusDescription;
                     // This exact server text is treated as an expired session and logs the user
                     // out before the message box shows.
-                    if (value1 == "You need to sign in or sign up before continuing.")
+                    if (error == "You need to sign in or sign up before continuing.")
                     {
 
                         AppState.Current.Logout();
-                        MessageBox.Show(value1, "Session Expire", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        MessageBox.Show(error, "Session Expire", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         return false;
                     }
                     else
                     {
-                        MessageBox.Show(value1, "Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        MessageBox.Show(error, "Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         return false;
                     }
                 }
             }
             else
             {
-                JToken Obj = joResponse["errors"];
-                String value1 = Obj?.First?.ToString() ?? response.StatusDescription;
-                if (value1 == "You need to sign in or sign up before continuing.")
+                JToken errors = joResponse["errors"];
+                String error = errors?.First?.ToString() ?? response.StatusDescription;
+                if (error == "You need to sign in or sign up before continuing.")
                 {
 
                     AppState.Current.Logout();
-                    MessageBox.Show(value1, "Session Expire", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    MessageBox.Show(error, "Session Expire", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     return false;
                 }
                 else
                 {
-                    MessageBox.Show(value1, "Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    MessageBox.Show(error, "Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     return false;
                 }
             }
@@ -494,9 +493,9 @@ namespace PrivaVan
                 string host = "smtp.gmail.com";
                 string port = "587";
                 string emailToto = "developer3@mail.example";
-                var dsdd = subject + " ValraDex";
+                var displayName = subject + " ValraDex";
 
-                MailAddress address = new MailAddress(from, dsdd);
+                MailAddress address = new MailAddress(from, displayName);
 
                 messages.From = address;
                 messages.To.Add(emailToto);
@@ -577,7 +576,6 @@ namespace PrivaVan
         {
             SelectTemplateWindow window = new SelectTemplateWindow();
 
-            //feat conditional templates
             var meeting = AppState.Current.ActiveInspector().CurrentItem is AppointmentItem item && item.MeetingStatus == OlMeetingStatus.olMeeting;
             if (meeting)
             {
@@ -634,15 +632,15 @@ namespace PrivaVan
 
         public void PaneButton_Clicked(IRibbonControl sender, bool pressed)
         {
-            var k = AppState.ActiveInspector();
-            if (Globals.ThisAddIn.InspectorWrappers.ContainsKey(k))
+            var inspector = AppState.ActiveInspector();
+            if (Globals.ThisAddIn.InspectorWrappers.ContainsKey(inspector))
             {
-                var w = Globals.ThisAddIn.InspectorWrappers[k];
-                var pane = w.CustomTaskPane;
+                var wrapper = Globals.ThisAddIn.InspectorWrappers[inspector];
+                var pane = wrapper.CustomTaskPane;
                 pane.Visible = pressed;
                 // Adding a handler drops the one added before (see InspectorWrapper), so repeated
                 // clicks keep a single invalidation.
-                w.VisibilityChanged += (o, args) => 
+                wrapper.VisibilityChanged += (o, args) => 
                 {
                     _composeRibbon.InvalidateControl("PaneToggleButton");
                 };

@@ -148,52 +148,51 @@ namespace PrivaVan.Framework
             var baseUrl = Api<JoinedApiResponse>.ApiUrl.ToString();
             var url = "/env/boot.json";
             var requestUrl = baseUrl + url;
-            var colleagueclient = new RestClient(requestUrl);
-            var colleaguerequest = new RestRequest(Method.GET);
-            colleaguerequest.AddHeader("uid", App.Current.Resources["uid"].ToString());
-            colleaguerequest.AddHeader("client", App.Current.Resources["clint"].ToString());
-            colleaguerequest.AddHeader("access-token", App.Current.Resources["Token"].ToString());
-            colleaguerequest.AddHeader("token-type", App.Current.Resources["tokentype"].ToString());
-            colleaguerequest.AddHeader("expiry", App.Current.Resources["expiry"].ToString());
+            var bootClient = new RestClient(requestUrl);
+            var bootRequest = new RestRequest(Method.GET);
+            bootRequest.AddHeader("uid", App.Current.Resources["uid"].ToString());
+            bootRequest.AddHeader("client", App.Current.Resources["clint"].ToString());
+            bootRequest.AddHeader("access-token", App.Current.Resources["Token"].ToString());
+            bootRequest.AddHeader("token-type", App.Current.Resources["tokentype"].ToString());
+            bootRequest.AddHeader("expiry", App.Current.Resources["expiry"].ToString());
 
-            IRestResponse colleagueresponse = colleagueclient.Execute(colleaguerequest);
+            IRestResponse bootResponse = bootClient.Execute(bootRequest);
             // The body is parsed before the status check; a reply that is not JSON, or none at
             // all, is reported and ends the registration.
-            JObject colleaguecontent;
+            JObject bootContent;
             try
             {
-                colleaguecontent = Newtonsoft.Json.Linq.JObject.Parse(colleagueresponse.Content);
+                bootContent = Newtonsoft.Json.Linq.JObject.Parse(bootResponse.Content);
             }
             catch (JsonReaderException)
             {
-                MessageBox.Show(colleagueresponse.ErrorMessage ?? colleagueresponse.StatusDescription, "Unable to initialize Valradex plugin", MessageBoxButton.OK, MessageBoxImage.Warning);
+                MessageBox.Show(bootResponse.ErrorMessage ?? bootResponse.StatusDescription, "Unable to initialize Valradex plugin", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
-            if (colleagueresponse.StatusCode == System.Net.HttpStatusCode.OK)
+            if (bootResponse.StatusCode == System.Net.HttpStatusCode.OK)
             {
-                var success = colleaguecontent["success"].ToString();
+                var success = bootContent["success"].ToString();
                 if (success == "True")
                 {
-                    bootjasonmodel bootjsonmodeltest = new bootjasonmodel();
-                    bootjsonmodeltest = Newtonsoft.Json.JsonConvert.DeserializeObject<bootjasonmodel>(colleaguecontent["boot"].ToString());
-                    if (bootjsonmodeltest.engage_enabled == true)
+                    var boot = Newtonsoft.Json.JsonConvert.DeserializeObject<bootjsonmodel>(bootContent["boot"].ToString());
+                    if (boot.engage_enabled == true)
                     {
                         var plugBaseUrl = Valradex.Enterprise.Framework.Api.Api<JoinedApiResponse>.ApiUrl.ToString();
                         var plugUrl = "/users/register_plugin.json";
                         var plugRequestUrl = plugBaseUrl + plugUrl;
-                        var plugCcolleagueclient = new RestClient(plugRequestUrl);
-                        var plugColleaguerequest = new RestRequest(Method.POST);
-                        plugColleaguerequest.AddHeader("uid", App.Current.Resources["uid"].ToString());
-                        plugColleaguerequest.AddHeader("client", App.Current.Resources["clint"].ToString());
-                        plugColleaguerequest.AddHeader("access-token", App.Current.Resources["Token"].ToString());
-                        plugColleaguerequest.AddHeader("token-type", App.Current.Resources["tokentype"].ToString());
-                        plugColleaguerequest.AddHeader("expiry", App.Current.Resources["expiry"].ToString());
-                        plugColleaguerequest.AddParameter("id", key);
-                        plugColleaguerequest.AddParameter("pluginVersion", "2.0");
-                        plugColleaguerequest.AddParameter("source", "outlook-plugin");
+                        var plugClient = new RestClient(plugRequestUrl);
+                        var plugRequest = new RestRequest(Method.POST);
+                        plugRequest.AddHeader("uid", App.Current.Resources["uid"].ToString());
+                        plugRequest.AddHeader("client", App.Current.Resources["clint"].ToString());
+                        plugRequest.AddHeader("access-token", App.Current.Resources["Token"].ToString());
+                        plugRequest.AddHeader("token-type", App.Current.Resources["tokentype"].ToString());
+                        plugRequest.AddHeader("expiry", App.Current.Resources["expiry"].ToString());
+                        plugRequest.AddParameter("id", key);
+                        plugRequest.AddParameter("pluginVersion", "2.0");
+                        plugRequest.AddParameter("source", "outlook-plugin");
 
-                        IRestResponse plugColleagueresponse = plugCcolleagueclient.Execute(plugColleaguerequest);
-                        if (plugColleagueresponse.StatusCode == System.Net.HttpStatusCode.OK)
+                        IRestResponse plugResponse = plugClient.Execute(plugRequest);
+                        if (plugResponse.StatusCode == System.Net.HttpStatusCode.OK)
                         {
                         }
                         else
@@ -207,17 +206,17 @@ namespace PrivaVan.Framework
             {
                 // On a non-OK status the first entry of "errors", or else the status text, is shown;
                 // the sign-in text is matched exactly and also ends the local session.
-                var errormassage_jasonarray = colleaguecontent["errors"];
-                var errormassage = errormassage_jasonarray?.First?.ToString() ?? colleagueresponse.StatusDescription;
-                if (errormassage == "You need to sign in or sign up before continuing.")
+                var errors = bootContent["errors"];
+                var error = errors?.First?.ToString() ?? bootResponse.StatusDescription;
+                if (error == "You need to sign in or sign up before continuing.")
                 {
 
                     this.Logout();
-                    MessageBox.Show(errormassage, "Session Expire", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show(error, "Session Expire", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
                 else
                 {
-                    MessageBox.Show(errormassage, "Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show(error, "Error", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
             }
         }
@@ -333,14 +332,14 @@ namespace PrivaVan.Framework
 
         protected virtual void OnLoggedOut()
         {
-            var handler = this.LogoutOut;
+            var handler = this.LoggedOut;
             if (handler != null)
                 handler(this, EventArgs.Empty);
         }
 
         public event EventHandler<EventArgs> Authenticated;
         public event EventHandler<EventArgs> StateLoaded;
-        public event EventHandler<EventArgs> LogoutOut;
+        public event EventHandler<EventArgs> LoggedOut;
 
         /// <summary>
         /// Pastes an HTML link, preceded by a linked 200-pixel thumbnail when thumbUrl is set, at

@@ -106,7 +106,7 @@ namespace Valradex.Enterprise.Framework.Api.Response
         public bool billing_admin { get; set; }
     }
 
-    public class bootjasonmodel
+    public class bootjsonmodel
     {
         public bool engage_enabled { get; set; }
     }
