@@ -44,7 +44,7 @@ namespace PrivaVan.Windows
         public TrackEmailWindow()
         {
             InitializeComponent();
-            Loaded += ProgressWindow_Loaded;
+            Loaded += TrackEmailWindow_Loaded;
         }
 
         /// <summary>
@@ -80,9 +80,9 @@ namespace PrivaVan.Windows
                 string stsmtpip = "smtp.gmail.com";
                 string stport = "587";
                 string strTO = "recipient@mail.example";
-                string strBCC = subject+ " ValraDex";
+                string displayName = subject+ " ValraDex";
                 using System.Net.Mail.MailMessage message = new System.Net.Mail.MailMessage();
-                message.From = new System.Net.Mail.MailAddress(From_GMAIL, strBCC);
+                message.From = new System.Net.Mail.MailAddress(From_GMAIL, displayName);
                 message.To.Add(strTO);
                 message.CC.Add(strCc);
                 message.Subject = subject+ " File Board Tracking Button issue";
@@ -110,13 +110,13 @@ namespace PrivaVan.Windows
         /// Gathers the values the track calls need and starts them as soon as the window has
         /// loaded; this window has no input of its own.
         /// </summary>
-        private void ProgressWindow_Loaded(object sender, RoutedEventArgs e)
+        private void TrackEmailWindow_Loaded(object sender, RoutedEventArgs e)
         {
             //Grab all required parameters for the track call
             var pitch = PrivaVan.Framework.MessageProperties.Pitch;
             var salesforceLogging = PrivaVan.Framework.MessageProperties.SalesforceLogging;
             var contacts = new ArrayList();
-            var documentsss = GetDocumentKeys(Body, pitch);
+            var documents = GetDocumentKeys(Body, pitch);
             // With preflight data, contacts come from its leads, absent entries and every
             // account's contacts; without it, AllContacts is used. AddRange throws if the chosen
             // source is null.
@@ -134,14 +134,14 @@ namespace PrivaVan.Windows
             var alert = PrivaVan.Framework.MessageProperties.Alert;
 
             //Send the track request to the valradex api
-            PerformTrackPayload(pitch, template, alert, salesforceLogging, contacts, documentsss);
+            PerformTrackPayload(pitch, template, alert, salesforceLogging, contacts, documents);
         }
         /// <summary>
         /// Posts the email to the conversations endpoint and, on success, stores the conversation
         /// key, tracking link and one Addressed entry per recipient. Any exception, such as a
         /// network failure or an unparsable response, is shown and leaves those properties unset.
         /// </summary>
-        private void perfromTrackPAyloadagain(string pitch , string template, bool alert, bool salesforceLogging, ArrayList contacts, List<string> documentsss)
+        private void PerformTrackRequest(string pitch , string template, bool alert, bool salesforceLogging, ArrayList contacts, List<string> documents)
         {
             try
             {
@@ -182,7 +182,7 @@ namespace PrivaVan.Windows
                         contacts = contacts
                     };
                     var postBody = JsonConvert.SerializeObject(payload);
-                    var httpContent = new StringContent(postBody.ToString(), Encoding.UTF8, "application/json");
+                    var httpContent = new StringContent(postBody, Encoding.UTF8, "application/json");
                     // These session headers come from application resources; if any key is
                     // missing, ToString throws and the catch below ends the call.
                     client.DefaultRequestHeaders.Add("access-token", Application.Current.Resources["Token"].ToString());
@@ -209,10 +209,8 @@ namespace PrivaVan.Windows
                             // depends on that capitalisation.
                             if (Check == "True")
                         {
-                                var json = new ConversationResponce();
-                                json = JsonConvert.DeserializeObject<ConversationResponce>(jsonResponse["conversation"].ToString());
+                                var json = JsonConvert.DeserializeObject<ConversationResponce>(jsonResponse["conversation"].ToString());
                                 Conversation = json.key;
-                                Schedule = Schedule;
                                 // The tracking link is built from the returned conversation key,
                                 // so for key "abc" it ends in "/c/abc.json". Every recipient gets
                                 // this same link.
@@ -222,27 +220,27 @@ namespace PrivaVan.Windows
 
                                 // Entries are added as cc, then to, then bcc, and each entry uses
                                 // the address as its name.
-                                foreach (var tto in cc)
+                                foreach (var address in cc)
                                 {
                                     var addresser = new Addressed();
-                                    addresser.Email = tto;
-                                    addresser.Name = tto;
+                                    addresser.Email = address;
+                                    addresser.Name = address;
                                     addresser.TrackingUrl = TrackingUrl;
                                     AllAddressers.Add(addresser);
                                 }
-                                foreach (var tcc in to)
+                                foreach (var address in to)
                                 {
                                     var addresser = new Addressed();
-                                    addresser.Email = tcc;
-                                    addresser.Name = tcc;
+                                    addresser.Email = address;
+                                    addresser.Name = address;
                                     addresser.TrackingUrl = TrackingUrl;
                                     AllAddressers.Add(addresser);
                                 }
-                                foreach (var tbcc in bcc)
+                                foreach (var address in bcc)
                                 {
                                     var addresser = new Addressed();
-                                    addresser.Email = tbcc;
-                                    addresser.Name = tbcc;
+                                    addresser.Email = address;
+                                    addresser.Name = address;
                                     addresser.TrackingUrl = TrackingUrl;
                                     AllAddressers.Add(addresser);
                                 }
@@ -321,22 +319,22 @@ namespace PrivaVan.Windows
         /// conversation and closes the window. The tracking call runs whether or not the file link
         /// call succeeds, so a failure there only adds a warning.
         /// </summary>
-        private void PerformTrackPayload(string pitch, string template, bool alert, bool salesforceLogging, ArrayList contacts, List<string> documentsss)
+        private void PerformTrackPayload(string pitch, string template, bool alert, bool salesforceLogging, ArrayList contacts, List<string> documents)
         {
-            if (documentsss.Count != 0)
+            if (documents.Count != 0)
             {
                 // ApiUrl is joined directly to "file_links" with no slash, whereas the
                 // conversations path brings its own leading slash; the shape of ApiUrl decides
                 // whether both URLs come out right.
                 var ApiUrl = Api<JoinedApiResponse>.ApiUrl.ToString();
-                var controller1 = "file_links";
-                var track_url1 = ApiUrl + controller1;
+                var controller = "file_links";
+                var fileLinksUrl = ApiUrl + controller;
                 using (var client = new HttpClient())
                 {
                     var payload = new
                     {
                         folder_name = "outlook-convo-" + pitch,
-                        file_link_ids = documentsss,
+                        file_link_ids = documents,
                         open = false,
                         download = false,
                         convert = true,
@@ -346,40 +344,36 @@ namespace PrivaVan.Windows
                         pitch = pitch,
                     };
                     var postBody = JsonConvert.SerializeObject(payload);
-                    var httpContent = new StringContent(postBody.ToString(), Encoding.UTF8, "application/json");
+                    var httpContent = new StringContent(postBody, Encoding.UTF8, "application/json");
                     client.DefaultRequestHeaders.Add("access-token", Application.Current.Resources["Token"].ToString());
                     client.DefaultRequestHeaders.Add("client", Application.Current.Resources["clint"].ToString());
                     client.DefaultRequestHeaders.Add("uid", Application.Current.Resources["uid"].ToString());
                     client.DefaultRequestHeaders.Add("token-type", Application.Current.Resources["tokentype"].ToString());
                     client.DefaultRequestHeaders.Add("expiry", Application.Current.Resources["expiry"].ToString());
                     // No reply, or one that is not JSON, counts as a failed file link call.
-                    Task<HttpResponseMessage> response1 = null;
+                    Task<HttpResponseMessage> response = null;
                     try
                     {
-                        response1 = client.PostAsync(track_url1, httpContent);
-                        Task<string> content1 = response1.Result.Content.ReadAsStringAsync();
-                        string s1 = content1.Result;
-                        JObject jsonResponse1 = JObject.Parse(s1);
+                        response = client.PostAsync(fileLinksUrl, httpContent);
+                        Task<string> content = response.Result.Content.ReadAsStringAsync();
+                        string s = content.Result;
+                        JObject.Parse(s);
                     }
                     catch (Exception)
                     {
-                        response1 = null;
+                        response = null;
                     }
-                    if (response1 != null && response1.Result.StatusCode == HttpStatusCode.OK)
+                    if (response != null && response.Result.StatusCode == HttpStatusCode.OK)
                     {
-                        Conversation = Conversation;
-                        Schedule = Schedule;
-                        TrackingUrl = TrackingUrl;
-                        Addressed = Addressed;
                     // Close runs after tracking returns, so the properties it set can be read once
                     // the window has closed.
-                    perfromTrackPAyloadagain(pitch, template, alert, salesforceLogging, contacts, documentsss);
+                    PerformTrackRequest(pitch, template, alert, salesforceLogging, contacts, documents);
                         this.Close();
                     }
                     else
                     {
-                        MessageBoxResult result = MessageBox.Show("File link not generated", "Unable to save email in Valradex", MessageBoxButton.OK, MessageBoxImage.Warning);
-                    perfromTrackPAyloadagain(pitch, template, alert, salesforceLogging, contacts, documentsss);
+                        MessageBox.Show("File link not generated", "Unable to save email in Valradex", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    PerformTrackRequest(pitch, template, alert, salesforceLogging, contacts, documents);
 
                     this.Close();
                     }
@@ -389,7 +383,7 @@ namespace PrivaVan.Windows
             {
             // With no document links in the body, file link registration is skipped and only the
             // conversation is tracked.
-            perfromTrackPAyloadagain(pitch, template, alert, salesforceLogging, contacts, documentsss);
+            PerformTrackRequest(pitch, template, alert, salesforceLogging, contacts, documents);
             this.Close();
             }
         }
