@@ -487,9 +487,9 @@ namespace PrivaVan
         private void AttachValradexToItem(dynamic item, bool track)
         {
             // Assign tracking properties
-            var pitchProp = Utils.RandomString(8, true);
+            var pitch = Utils.RandomString(8, true);
 
-            item.PropertyAccessor.SetProperty(Constants.PitchProp, pitchProp);
+            item.PropertyAccessor.SetProperty(Constants.PitchProp, pitch);
             item.PropertyAccessor.SetProperty(Constants.TemplateProp, "");
             item.PropertyAccessor.SetProperty(Constants.AlertProp, Settings.Default.Alert);
             item.PropertyAccessor.SetProperty(Constants.SalesforceLoggingProp, Settings.Default.SalesforceLogging);
@@ -505,7 +505,7 @@ namespace PrivaVan
                 item.PropertyAccessor.SetProperty(Constants.TrackProp, track);
             }
 
-            if (AppState.IsLoggedIn) AppState.RegisterPlugin(pitchProp);
+            if (AppState.IsLoggedIn) AppState.RegisterPlugin(pitch);
         }
 
         #region VSTO generated code

@@ -280,13 +280,13 @@ namespace PrivaVan.Framework
                 // The body goes through the clipboard so Word pastes it as formatted HTML, not
                 // literal markup.
                 ClipboardHelper.CopyToClipboard(value.Body, value.Body);
-                Inspector application = Globals.ThisAddIn.Application.ActiveInspector();
+                Inspector inspector = Globals.ThisAddIn.Application.ActiveInspector();
                 // Replaces the whole body: select all, delete, paste, then collapse the selection.
                 // Any Word failure leaves the body unchanged and is ignored so the template key is
                 // still stored.
                 try
                 {
-                    Microsoft.Office.Interop.Word.Document oDoc = application.WordEditor;
+                    Microsoft.Office.Interop.Word.Document oDoc = inspector.WordEditor;
                     Microsoft.Office.Interop.Word.Selection selection = oDoc.Application.Selection;
                     selection.WholeStory();
                     selection.Delete(ref missing, ref missing);
@@ -363,8 +363,8 @@ namespace PrivaVan.Framework
             // fileUrl is passed as the plain-text form, so pasting into plain-text targets gives
             // just the URL.
             ClipboardHelper.CopyToClipboard(sb.ToString(), fileUrl);
-            Inspector application = Globals.ThisAddIn.Application.ActiveInspector();
-            Microsoft.Office.Interop.Word.Document oDoc = application.WordEditor;
+            Inspector inspector = Globals.ThisAddIn.Application.ActiveInspector();
+            Microsoft.Office.Interop.Word.Document oDoc = inspector.WordEditor;
             var selection = oDoc.Application.Selection;
             selection.PasteSpecial(ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing);
             Marshal.ReleaseComObject(selection);

@@ -52,7 +52,7 @@ namespace Valradex.Enterprise.Framework.Api
         public static void PerformApiGetRequest2(String path, Action<WebRequest> prepare,
             Action<T, String> success, Action<String> failure)
         {
-            PerformRequestGET(ApiUrl, path, prepare, success, failure);
+            PerformGetRequest(ApiUrl, path, prepare, success, failure);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace Valradex.Enterprise.Framework.Api
             });
         }
 
-        private static void PerformRequestGET(Uri baseUri, string path, Action<WebRequest> prepare,
+        private static void PerformGetRequest(Uri baseUri, string path, Action<WebRequest> prepare,
             Action<T, String> success, Action<String> failure)
         {
             var cache = new System.Net.Cache.HttpRequestCachePolicy(System.Net.Cache.HttpRequestCacheLevel.Default);
@@ -212,7 +212,7 @@ namespace Valradex.Enterprise.Framework.Api
         public static void PerformApiClientRequest(String path, Dictionary<String, Object> parameters, String errorTitle)
         {
             // Fire-and-forget POST; errors still show a box.
-            PerformApiClientRequest(path, parameters, errorTitle, (r, s) => { }, String => { });
+            PerformApiClientRequest(path, parameters, errorTitle, (r, s) => { }, error => { });
         }
 
         public static void PerformApiClientRequest(String path, Dictionary<String, Object> parameters, String errorTitle,

@@ -127,13 +127,13 @@ namespace Valradex.Enterprise.UI.Windows
 			// User maps to "private" and Team to "shared"; any other scope falls back to
 			// "private".
 			string api = "private";
-			string templatescopeS = Scope.ToString();
-			templatescopeS = templatescopeS.ToLower();
-			if (templatescopeS == "user")
+			string templateScope = Scope.ToString();
+			templateScope = templateScope.ToLower();
+			if (templateScope == "user")
 			{
 				api = "private";
 			}
-			if(templatescopeS == "team")
+			if(templateScope == "team")
 			{
 				api = "shared";
 			}
@@ -170,9 +170,9 @@ namespace Valradex.Enterprise.UI.Windows
 							// Loading is switched off before parsing, so a malformed body still
 							// leaves the indicator hidden when the catch runs.
 							IsLoading = false;
-							JObject ojObject = JObject.Parse(result);
+							JObject root = JObject.Parse(result);
 							// Folders are added before templates, so they always list first.
-							foreach (JToken token in ojObject["folders"])
+							foreach (JToken token in root["folders"])
 							{
 								foldermodel folderModel = JsonConvert.DeserializeObject<foldermodel>(token.ToString());
 								Folder folder = new Folder();
@@ -183,7 +183,7 @@ namespace Valradex.Enterprise.UI.Windows
 
 							}
 
-							foreach (JToken token in ojObject["templates"])
+							foreach (JToken token in root["templates"])
 							{
 								TemplateResponseViewModel templateModel = JsonConvert.DeserializeObject<TemplateResponseViewModel>(token.ToString());
 								MessageTemplate messageTemplate = new MessageTemplate();
